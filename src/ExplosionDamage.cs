@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class ExplosionDamage : MonoBehaviour
+{
+    public float explosionRange;
+    public float explosionDamage;
+
+    void Awake()
+    {
+        Collider[] surroundingObjects = Physics.OverlapSphere(transform.position, explosionRange);
+
+        foreach (var collider in surroundingObjects)
+        {
+            if (collider.transform.root.GetComponent<CarLife>())
+            {
+                collider.transform.root.GetComponent<CarLife>().TakeDamage(
+                    explosionDamage * 4f / Vector3.Distance(collider.transform.position, transform.position));
+            }
+
+            if (collider.transform.root.GetComponent<CharLife>())
+            {
+                collider.transform.root.GetComponent<CharLife>().TakeDamage(
+                    explosionDamage / Vector3.Distance(collider.transform.position, transform.position), gameObject,1);
+            }
+        }
+    }
+
+    void Update()
+    {
+    }
+}

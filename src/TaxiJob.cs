@@ -1,0 +1,298 @@
+using UnityEngine;
+using UnityStandardAssets.Characters.ThirdPerson;
+
+public class TaxiJob : MonoBehaviour{
+	
+	//Класс для удобной настройки карты по инспектору..
+	[System.Serializable]
+	public class DataPositions{
+		
+		public GameObject startPosition;
+		public GameObject endPosition;		
+		
+	}
+		
+	public DataPositions[] positions;
+
+	public enum STAGE_QUEST{
+		
+		NONE,
+		GO_TO_PASSENGER,
+		TAKE_PASSENGER
+		
+	};
+	
+	STAGE_QUEST stageQuest;
+
+	private CharLife passenger_charLige;
+	
+	private CarLife passenger_Car;
+	
+	private Transform tr_playerCar;
+
+	private Transform tr_passenger;
+
+	private AICharacter botAIChar;
+		
+	private GTAThirdPersonCharacter _thirdPersonCharacter;
+	private AICharacter _aiCharacter;
+	
+	//ДАННЫЕ ОБ АКТИВИРОВАННОМ МАРШРУТЕ..
+	private int indexPosition = -1;
+
+	private Transform _targetCar;
+
+	private bool NextDataPositions(){
+		
+		indexPosition ++;
+		
+		foreach(DataPositions position in positions){
+			
+			position.startPosition.SetActive(false);
+			position.endPosition.SetActive(false);
+			
+		}
+		
+		if(indexPosition >= positions.Length){
+			
+			indexPosition = 0;
+			
+			return false;
+		}
+		
+		return true;
+		
+	}
+		
+	private void OnEnable(){
+		
+		GTAQuestSystem.OnQuestCompleted += OnQuestComplate;
+		TrafficEventMaster.Instance.OnGetInTheCar += OnGetInTheCar;
+		TrafficEventMaster.Instance.OnGetOutTheCar += OnGetOutTheCar;
+		
+		ActiveSubQuest();
+		
+	}
+	
+	private void OnDisable(){
+		
+		GTAQuestSystem.OnQuestCompleted -= OnQuestComplate;
+		TrafficEventMaster.Instance.OnGetInTheCar -= OnGetInTheCar;
+		TrafficEventMaster.Instance.OnGetOutTheCar -= OnGetOutTheCar;
+		
+	}
+	
+	private void Update(){
+		
+		if(passenger_charLige.CurrentHealth <= 0){
+			
+			GetComponentInParent<BaseQuest>().Completed(false);
+			return;
+			
+		}
+		
+		if(stageQuest == STAGE_QUEST.NONE){
+			
+			botAIChar.Follow(positions[indexPosition].startPosition.transform.position);
+			
+			if(!positions[indexPosition].startPosition.activeSelf)
+				positions[indexPosition].startPosition.SetActive(true);
+			
+			if(positions[indexPosition].endPosition.activeSelf)
+				positions[indexPosition].endPosition.SetActive(false);
+			
+			if(tr_playerCar && PassangerGoToCar(tr_passenger, tr_playerCar)){
+				stageQuest = STAGE_QUEST.TAKE_PASSENGER;
+			}
+			
+		}
+		
+		if(stageQuest == TaxiJob.STAGE_QUEST.GO_TO_PASSENGER){
+			
+			botAIChar.Follow(botAIChar.transform.position);
+			
+			if(!positions[indexPosition].startPosition.activeSelf)
+				positions[indexPosition].startPosition.SetActive(true);
+			
+			if(positions[indexPosition].endPosition.activeSelf)
+				positions[indexPosition].endPosition.SetActive(false);
+			
+			if(tr_playerCar && PassangerGoToCar(tr_passenger, tr_playerCar)){
+				stageQuest = STAGE_QUEST.TAKE_PASSENGER;
+			}
+			
+		}
+		
+		if(stageQuest == STAGE_QUEST.TAKE_PASSENGER){
+			
+			if(positions[indexPosition].startPosition.activeSelf)
+				positions[indexPosition].startPosition.SetActive(false);
+			
+			if(!positions[indexPosition].endPosition.activeSelf)
+				positions[indexPosition].endPosition.SetActive(true);
+			 
+			if(passenger_Car.CurrentHealth <= 0){
+				
+				GetComponentInParent<BaseQuest>().Completed(false);
+				return;
+				
+			}
+			
+			if(Vector3.Distance(positions[indexPosition].endPosition.transform.position, tr_playerCar.position) <= 2f){
+				
+				Destroy(tr_passenger.gameObject.GetComponent<TargetArrowNPC>());
+				
+				tr_passenger.gameObject.AddComponent<IsCameraFarAwayThenDestroyNPC>();
+
+				GetOutPassenger();
+				
+				IndicateObjOnMap _indicateObjOnMap = tr_passenger.GetComponent<IndicateObjOnMap>();
+				
+				if(_indicateObjOnMap){
+					_indicateObjOnMap.enabled = false;
+					DestroyImmediate(_indicateObjOnMap);
+				}
+							
+				ActiveSubQuest();
+				
+			}
+			
+		}
+		
+	}
+	
+	private bool PassangerGoToCar(Transform passanger, Transform car){
+		
+		float currentDistance = Vector3.Distance(tr_passenger.position, tr_playerCar.position);
+		
+		if(currentDistance > 1.5f && currentDistance <= 6f){
+			
+			if(_thirdPersonCharacter == null){
+				_thirdPersonCharacter = tr_passenger.GetComponent<GTAThirdPersonCharacter>();
+			}
+			
+			if(_aiCharacter == null){
+				_aiCharacter = tr_passenger.GetComponent<AICharacter>();
+			}
+			
+			if(!_aiCharacter.enabled){
+				_aiCharacter.enabled = true;
+			}
+			
+			_thirdPersonCharacter.Move((tr_playerCar.position - tr_passenger.position).normalized, false, false);
+		
+		}else if(currentDistance <= 1.5f){
+			
+			tr_passenger.gameObject.SetActive(false);
+			
+			tr_passenger.GetComponent<AICharacter>().enabled = true;
+			
+			return true;
+			
+		}
+		
+		return false;
+	}
+	
+	private void ActiveSubQuest(){
+		
+		stageQuest = STAGE_QUEST.NONE;
+		
+		if(!NextDataPositions()){
+			
+			GetComponentInParent<BaseQuest>().Completed(true);
+			
+			return;
+		}
+		
+		GameObject npc_human = SpawnHuman(positions[indexPosition].startPosition.transform.position);
+		
+		npc_human.AddComponent<IndicateObjOnMap>();
+		
+		passenger_charLige = npc_human.GetComponent<CharLife>();
+		tr_passenger = npc_human.transform;
+		botAIChar = npc_human.GetComponent<AICharacter>();
+		
+		tr_playerCar = _targetCar;
+		
+		
+		if(tr_playerCar){
+			
+			passenger_Car = tr_playerCar.GetComponent<CarLife>();
+			
+		}
+		
+		//Подключем скрипт, который показывает стрелочку над NPC
+		npc_human.AddComponent<TargetArrowNPC>().type = JoinArrow.ColorArrow.GREEN;
+		
+		//Устанавливает возможность хотьбы, при приближении к машине..
+		npc_human.GetComponent<GTAThirdPersonCharacter>().SetIsStandable(true);
+		
+		npc_human.GetComponent<AICharacter>().enabled = true;
+		
+	}
+	
+	private void GetOutPassenger(){
+		
+		Vector3 pos_player_car 	= tr_playerCar.position;
+		
+		float sign = Random.Range(0, 100) > 50 ? 1 : -1;
+		
+		tr_passenger.transform.position = new Ray(pos_player_car, tr_playerCar.right).GetPoint(1.5f*sign);
+		
+		tr_passenger.gameObject.SetActive(true);
+		
+	}
+	
+	private void OnGetInTheCar(CharLife charLife, CarLife carLife){
+
+		bool isPlayerCarAction = charLife.gameObject.tag == "Player" ? true : false;
+		
+		if(isPlayerCarAction){
+			
+			_targetCar = carLife.transform;
+			
+			passenger_Car = carLife;
+			tr_playerCar = carLife.transform;
+			
+			stageQuest = TaxiJob.STAGE_QUEST.GO_TO_PASSENGER;
+			
+		}
+		
+	}
+	
+	private void OnGetOutTheCar(CharLife charLife, CarLife carLife){
+		
+		bool isPlayerCarAction = charLife.gameObject.tag == "Player" ? true : false;
+		
+		if(isPlayerCarAction){
+			
+			if(stageQuest == STAGE_QUEST.TAKE_PASSENGER){
+				GetOutPassenger();
+				stageQuest = STAGE_QUEST.GO_TO_PASSENGER;
+			}
+			
+			passenger_Car = null;
+			tr_playerCar = null;
+			
+		}
+		
+	}
+		
+	//Спавн NPC для пассажира..
+	private GameObject SpawnHuman(Vector3 position){
+		
+		GameObject instantiate_human_prefab = NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers).gameObject;
+
+		GameObject human = GameObject.Instantiate(instantiate_human_prefab) as GameObject;
+		human.transform.position = position;
+		
+		return human;
+		
+	}
+		
+	private void OnQuestComplate(bool state){
+	
+	}
+	
+}
