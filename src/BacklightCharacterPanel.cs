@@ -1,4 +1,3 @@
-using AchievementsAndBooks;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;

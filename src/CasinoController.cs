@@ -195,6 +195,9 @@ public class CasinoController : MonoBehaviour
     public void Close()
     {
         casinoPanel.gameObject.SetActive(false);
+
+        if (OnLeaveCasino != null)
+            OnLeaveCasino();
     }
 
     public void AddRate()

@@ -28,7 +28,7 @@ public class FireBtnAutoImage : MonoBehaviour
         }
         else
         {
-            if (_playerPersonal.currentWeapon && _playerPersonal.currentWeapon.weaponID != WeaponID.hand && _playerPersonal.isActiveAndEnabled)
+            if (_playerPersonal.currentWeapon && _playerPersonal.currentWeapon.weaponID != Weapon.WeaponID.hand && _playerPersonal.isActiveAndEnabled)
             {
                 _btnImage.sprite = _fireIcon;
             }

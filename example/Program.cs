@@ -1,0 +1,41 @@
+// The start: does the host's part (builds the city as the engine would load it, runs the frame loop) and
+// prints a line a second of what the game's code did.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
+
+EngineHost.Reset();
+CityScene.Ground();
+var pistol = CityScene.WeaponPrefab(Weapon.WeaponID.pistol);
+var player = CityScene.Player(new Vector3(7f, 0f, 0f), pistol);
+CityScene.MainCamera(player.GetComponent<Rigidbody>());
+
+var npcs = ScriptableObject.CreateInstance<NpcAsset>();
+npcs.footPassangers.Add(CityScene.NpcPrefab(CharacterFraction.StandartNPC, pistol).transform);
+npcs.criminals.Add(CityScene.NpcPrefab(CharacterFraction.Enemy, pistol).transform);
+npcs.cops.Add(CityScene.NpcPrefab(CharacterFraction.Police, pistol).transform);
+Resources.Register("NpcAsset", npcs);
+var generator = new GameObject("FootPassangersGenerator").AddComponent<FootPassangersGenerator>();
+generator.spawnDistance = 30f;
+generator.enableOnStart = true;
+
+var car = CityScene.Car(new Vector3(2.5f, 0f, -40f));
+var driver = CityScene.Npc(new Vector3(1f, 0f, -40f), CharacterFraction.StandartNPC, pistol);
+driver.TPC.SitInCar(car.transform, true);
+
+CrossPlatformInputManager.SetAxis("Vertical", 1f);
+for (int second = 1; second <= 10; second++)
+{
+    EngineHost.Run(1f);
+    var path = car.GetComponent<GTAVehicleAdapter>();
+    Console.WriteLine($"t={second,2}s player {Fmt(player.transform.position)} stamina {player.staminaParam:0.00} | " +
+        $"NPCs alive {CharLife.charlifes.Count(c => c.CurrentHealth > 0 && c.gameObject != player.gameObject)} | " +
+        $"car {Fmt(car.transform.position)} driver state {driver.CurrentState} gas {path.VerticalAxis:0.00}");
+}
+foreach (var e in Debug.exceptions.Take(3))
+{
+    Console.WriteLine("error in the game's code: " + e);
+}
+
+static string Fmt(Vector3 v) => $"({v.x:0.0}, {v.y:0.0}, {v.z:0.0})";

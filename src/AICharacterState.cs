@@ -1,0 +1,12 @@
+public enum AICharacterState
+{
+    None,
+    Neutral,
+    Patrol,
+    Follow,
+    Attack,
+    GetOutFromCar,
+    Escape,
+    DrivingCar,
+    RunnigMansWayPoints
+}

@@ -1,0 +1,4 @@
+public static class NpcTypes
+{
+    public enum NpcType { footPassangers, criminals, cops }
+}

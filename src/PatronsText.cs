@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// Shows and keeps the patrons count, as Balance does the balance.
+public class PatronsText : MonoBehaviour
+{
+    public static int patronsCount;
+    private Text txt;
+
+    static PatronsText()
+    {
+        EngineHost.OnReset += () => patronsCount = 0;
+    }
+
+    private void Start()
+    {
+        patronsCount = PlayerPrefs.GetInt("patrons");
+        txt = GetComponent<Text>();
+        InvokeRepeating("Work", 0, 0.5f);
+    }
+
+    private void Work()
+    {
+        txt.text = "" + patronsCount;
+        PlayerPrefs.SetInt("patrons", patronsCount);
+    }
+}
