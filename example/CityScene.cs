@@ -1,8 +1,10 @@
 // The host's part: builds in code what the engine would load from the game's scene and prefabs
 // (a flat city block: ground, a road along z with sidewalks, a camera, the player, NPC prefabs, cars).
 // The example and the tests use it.
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 using UnityStandardAssets.Characters.ThirdPerson;
 
 public static class CityScene
@@ -91,8 +93,56 @@ public static class CityScene
         tpc.startingWeapon = Weapon.WeaponID.hand;
         tpc.characterFraction = CharacterFraction.Player;
         Arm(go.GetComponent<Inventory>(), weapons);
-        go.AddComponent<FightningController>();
+        var fighting = go.AddComponent<FightningController>();
+        Serialized(fighting, "_farDistance", 30f);
+        Serialized(fighting, "_maxActiveEnemies", 2f);
         return tpc;
+    }
+
+    // The casino: its door trigger, and the slot machine's panel (hidden until opened) with a barrel for each string,
+    // one element a character, named by its number; the numbers' sprites are blank placeholders.
+    public static CasinoController Casino(Vector3 door, params string[] barrels)
+    {
+        var panel = new GameObject("CasinoPanel", typeof(RectTransform));
+        panel.SetActive(false);
+        var casino = new GameObject("Casino").AddComponent<CasinoController>();
+        casino.casinoPanel = (RectTransform)panel.transform;
+        foreach (var numbers in barrels)
+        {
+            var barrel = Ui<Barrel>("Barrel", panel.transform);
+            barrel.cellSize = 100f;
+            foreach (char n in numbers)
+            {
+                var art = Sprite.Create(null, default, default);
+                art.name = "0" + n;
+                Resources.Register(art.name, art);
+                Ui<Image>(n.ToString(), barrel.transform).gameObject.AddComponent<BarrelElement>();
+            }
+        }
+        var ui = panel.AddComponent<CasinoUI>();
+        ui.rateText = Ui<Text>("Rate", panel.transform);
+        ui.moneyText = Ui<Text>("Money", panel.transform);
+        ui.wonText = Ui<Text>("Won", panel.transform);
+        var trigger = new GameObject("CasinoDoor");
+        trigger.transform.position = door;
+        var box = trigger.AddComponent<BoxCollider>();
+        box.size = new Vector3(2f, 2f, 2f);
+        box.isTrigger = true;
+        trigger.AddComponent<CasinoTrigger>();
+        return casino;
+    }
+
+    static T Ui<T>(string name, Transform parent) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    // Sets a [SerializeField] as the scene file would.
+    public static void Serialized(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
     }
 
     // An NPC prefab of a side; Instantiate it (or let the spawners) to put NPCs in the city.

@@ -13,7 +13,6 @@ public static class AchievementsManager
     {
         for (int i = 0; i < PlayerLevels.Length; i++)
             PlayerLevels[i] = 250 * i * (i - 1);
-        EngineHost.OnReset += () => OnLevelUp = null;
     }
 
     public static int CurrentGold

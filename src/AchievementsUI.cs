@@ -10,10 +10,6 @@ public class AchievementsUI : MonoBehaviour
     public Text levelText;
     public Text goldText;
 
-    static AchievementsUI()
-    {
-        EngineHost.OnReset += () => Instance = null;
-    }
 
     void Awake()
     {

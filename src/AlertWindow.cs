@@ -9,10 +9,6 @@ public class AlertWindow : MonoBehaviour
     public Text text;
     public Button okButton;
 
-    static AlertWindow()
-    {
-        EngineHost.OnReset += () => instance = null;
-    }
 
     void Awake()
     {

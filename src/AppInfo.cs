@@ -6,10 +6,6 @@ public class AppInfo : MonoBehaviour
     static AppInfo instance;
     bool pause;
 
-    static AppInfo()
-    {
-        EngineHost.OnReset += () => instance = null;
-    }
 
     public static AppInfo Instance
     {

@@ -14,10 +14,6 @@ public class DialogWindow : MonoBehaviour
     Action onYes;
     Action onNo;
 
-    static DialogWindow()
-    {
-        EngineHost.OnReset += () => instance = null;
-    }
 
     void Awake()
     {

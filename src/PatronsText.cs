@@ -7,10 +7,6 @@ public class PatronsText : MonoBehaviour
     public static int patronsCount;
     private Text txt;
 
-    static PatronsText()
-    {
-        EngineHost.OnReset += () => patronsCount = 0;
-    }
 
     private void Start()
     {

@@ -5,10 +5,6 @@ public class SoundPlayer : MonoBehaviour
 {
     static SoundPlayer instance;
 
-    static SoundPlayer()
-    {
-        EngineHost.OnReset += () => instance = null;
-    }
 
     public static SoundPlayer Instance
     {

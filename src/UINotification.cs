@@ -16,10 +16,6 @@ public class UINotification : MonoBehaviour
     bool realtime;
     Action onClick;
 
-    static UINotification()
-    {
-        EngineHost.OnReset += () => instance = null;
-    }
 
     void Awake()
     {

@@ -110,8 +110,9 @@ namespace UnityEngine
             if (axis.sqrMagnitude < 1E-12f)
             {
                 if (angle < 90f) return identity;
-                axis = Vector3.Cross(from, Vector3.right);
-                if (axis.sqrMagnitude < 1E-12f) axis = Vector3.Cross(from, Vector3.up);
+                // opposite: as Unity, turn about from x the basis axis of from's smallest component (right -> left about y)
+                Vector3 a = new Vector3(Math.Abs(from.x), Math.Abs(from.y), Math.Abs(from.z));
+                axis = Vector3.Cross(from, a.x < a.y ? (a.x < a.z ? Vector3.right : Vector3.forward) : (a.y < a.z ? Vector3.up : Vector3.forward));
             }
             return AngleAxis(angle, axis);
         }

@@ -32,7 +32,20 @@ namespace UnityEngine
         void Update()
         {
             if (rootMotionSpeed > 0f) deltaPosition = transform.forward * (GetFloat("Forward") * rootMotionSpeed * speed * Time.deltaTime);
+            // As the clips would, the animator writes the bones' pose each frame (here the first one), so that turns the
+            // game adds to bones in LateUpdate (aiming) start from it every frame.
+            if (pose == null)
+            {
+                pose = new List<Transform>();
+                for (int i = 0; i < (int)HumanBodyBones.LastBone; i++)
+                    if (GetBoneTransform((HumanBodyBones)i) is Transform b) pose.Add(b);
+                poseRotations = pose.ConvertAll(b => b.localRotation);
+            }
+            for (int i = 0; i < pose.Count; i++) if (pose[i] != null) pose[i].localRotation = poseRotations[i];
         }
+
+        List<Transform> pose;
+        List<Quaternion> poseRotations;
 
         Dictionary<int, object> values = new Dictionary<int, object>();
         int owner;
