@@ -78,7 +78,10 @@ namespace UnityEngine
             Engine.RunTimers();
             Engine.RunCoroutines(0);
             foreach (var b in Behaviours())
-                if (b.started && b.isActiveAndEnabled && b.go.GetComponent<Animator>() != null) Engine.Call(b, "OnAnimatorMove");
+            {
+                var animator = b.go.GetComponent<Animator>();
+                if (b.started && b.isActiveAndEnabled && animator != null && animator.enabled) Engine.Call(b, "OnAnimatorMove");
+            }
             Send("LateUpdate");
             Engine.RunCoroutines(2);
 
