@@ -14,8 +14,6 @@ public class EconomyTests : SceneTest
         public override void OnEnd(bool r) => result = r;
     }
 
-    static void Set(object o, string field, object value)
-        => o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 
     static T Ui<T>(string name, Transform parent = null, float size = 0f) where T : Component
     {
@@ -252,7 +250,7 @@ public class EconomyTests : SceneTest
     {
         var player = Player();
         var trigger = Box("Eatery", Vector3.zero).AddComponent<RestoreParametersTrigger>();
-        Set(trigger, "_restoreHealth", true);
+        CityScene.Serialized(trigger, "_restoreHealth", true);
         Run(0.1f);
         var life = player.GetComponent<CharLife>();
         life.TakeDamage(60f);
@@ -332,8 +330,8 @@ public class EconomyTests : SceneTest
         Assert.True(fade == null);
 
         var repainter = new GameObject("Repainter").AddComponent<TextRepainter>();
-        Set(repainter, "_textColor", Color.black);
-        Set(repainter, "_spritePanelNames", new List<string> { "PanelSprite" });
+        CityScene.Serialized(repainter, "_textColor", Color.black);
+        CityScene.Serialized(repainter, "_spritePanelNames", new List<string> { "PanelSprite" });
         var panel = Ui<Image>("Panel", null, 200f);
         panel.sprite = Art("PanelSprite");
         var inside = Ui<Text>("Inside", panel.transform, 40f);

@@ -44,8 +44,6 @@ public class PlayerTests : SceneTest, IDisposable
         Input.SetKey(key, false);
     }
 
-    static void Set(object obj, string field, object value) =>
-        obj.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(obj, value);
 
     static float Distance(Component a, Component b) => (a.transform.position - b.transform.position).magnitude;
 
@@ -181,7 +179,6 @@ public class PlayerTests : SceneTest, IDisposable
     public void CameraKeepsBattleDistanceWhileTheFightingControllerHasEnemies()
     {
         var player = Player();
-        Set(player.GetComponent<FightningController>(), "_farDistance", 30f);
         var enemy = Npc(1f);
         Run(2f);
         Assert.Equal(2.5f, Distance(Camera.main, player), 1);
@@ -233,10 +230,10 @@ public class PlayerTests : SceneTest, IDisposable
         var fireButton = new GameObject("FireButton", typeof(Image));
         var icons = fireButton.AddComponent<FireBtnAutoImage>();
         Sprite fist = new Sprite(), fire = new Sprite();
-        Set(icons, "_fistIcon", fist);
-        Set(icons, "_fireIcon", fire);
+        CityScene.Serialized(icons, "_fistIcon", fist);
+        CityScene.Serialized(icons, "_fireIcon", fire);
         var outline = new GameObject("Outline").AddComponent<OutlineTargetingObject>();
-        Set(outline, "baseOutlineMaterial", new Material((Shader)null) { name = "outline" });
+        CityScene.Serialized(outline, "baseOutlineMaterial", new Material((Shader)null) { name = "outline" });
         Run(1f);
         Assert.False(TargetImage.IsAimModeOn);
         Assert.Same(fist, fireButton.GetComponent<Image>().sprite);

@@ -21,10 +21,6 @@ public class WorldTests : SceneTest
         return body;
     }
 
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(o, value);
-    }
 
     // The editor calls a [ContextMenu] method on the component.
     static void Menu(object o, string method)
@@ -206,7 +202,7 @@ public class WorldTests : SceneTest
         var player = Add<Inventory>("Player", Vector3.zero);
         player.tag = "Player";
         var armory = Add<Armory>("Armory", Vector3.zero);
-        Set(armory, "_weaponID", Weapon.WeaponID.shotgun);
+        CityScene.Serialized(armory, "_weaponID", Weapon.WeaponID.shotgun);
 
         Menu(armory, "AddWeapon");
 
