@@ -4,7 +4,7 @@ using UnityEngine;
 // A quest spawned by EventQuestSystem at a point whose types include questType.
 public class EventQuestBase : BaseQuest
 {
-    public enum EventQuestType { Fight, Fire, Taxi, Race }
+    public enum EventQuestType { Fight, Fire, Taxi }
 
     public EventQuestType questType;
     public string questText;

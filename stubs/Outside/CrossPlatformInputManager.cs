@@ -18,7 +18,6 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         // Host side.
         public static void SetAxis(string name, float value) => axes[name] = value;
-        public static void SetAxisZero(string name) => axes[name] = 0f;
         public static void SetButtonDown(string name)
         {
             if (held.Add(name)) down.Add(name);
@@ -30,10 +29,7 @@ namespace UnityStandardAssets.CrossPlatformInput
         }
 
         // Game side.
-        public static float GetAxis(string name, bool raw) => axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxis(string name) => GetAxis(name, false);
-        public static float GetAxisRaw(string name) => GetAxis(name, true);
-        public static bool GetButton(string name) => held.Contains(name);
+        public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
         public static bool GetButtonDown(string name) => down.Contains(name);
         public static bool GetButtonUp(string name) => up.Contains(name);
     }

@@ -78,7 +78,7 @@ namespace UnityEngine
             object r = null;
             try { r = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-            if (r is IEnumerator en && c is MonoBehaviour mb) StartCoroutine(mb, en, null);
+            if (r is IEnumerator en && c is MonoBehaviour mb) StartCoroutine(mb, en);
             return true;
         }
 
@@ -134,9 +134,9 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             if (!owner.go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the game object is inactive!"); c.done = true; return c; }
             coroutines.Add(c);

@@ -16,7 +16,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get => objName; set => objName = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object o) => o is Object b ? this == b : o == null && destroyed;
@@ -36,7 +35,6 @@ namespace UnityEngine
             if (!IsNull(obj)) Engine.pendingDestroy.Add((obj, Time.time + t));
         }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Engine.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -50,22 +48,12 @@ namespace UnityEngine
             for (int i = 0; i < r.Length; i++) r[i] = (T)l[i];
             return r;
         }
-        public static Object FindObjectOfType(Type t) { var l = Engine.Find(t); return l.Count > 0 ? l[0] : null; }
-        public static Object[] FindObjectsOfType(Type t) => Engine.Find(t).ToArray();
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
             => (T)Clone(original, parent, null, null, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Clone(original, null, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Clone(original, parent, position, rotation, true);
-        public static Object Instantiate(Object original) => Clone(original, null, null, null, false);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays = false)
-            => Clone(original, parent, null, null, worldPositionStays);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, position, rotation, true);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-            => Clone(original, parent, position, rotation, true);
 
         static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays)
         {
@@ -209,7 +197,4 @@ namespace UnityEngine
             }
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

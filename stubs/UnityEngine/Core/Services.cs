@@ -16,40 +16,25 @@ namespace UnityEngine
             if (!registry.TryGetValue(path, out var l)) registry[path] = l = new List<Object>();
             l.Add(obj);
         }
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
             => registry.TryGetValue(path, out var l) ? l.FirstOrDefault(o => o && type.IsInstanceOfType(o)) : null;
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static T[] LoadAll<T>(string path) where T : Object
-            => registry.Where(kv => kv.Key == path || kv.Key.StartsWith(path.TrimEnd('/') + "/") || path == "")
-                .SelectMany(kv => kv.Value).OfType<T>().ToArray();
     }
 
     public static partial class PlayerPrefs
     {
         static readonly Dictionary<string, object> values = new();
         public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-        public static void Save() { }
     }
-
-    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, Android, IPhonePlayer, LinuxPlayer }
 
     public static partial class Application
     {
         public static bool isPlaying = true;
-        public static bool isEditor = false;
-        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate = -1;
-        public static void OpenURL(string url) { }
-        public static void Quit() { }
     }
 
     public static partial class Screen
@@ -62,17 +47,13 @@ namespace UnityEngine
     {
         static int level = 2;
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
     }
 
     public static partial class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         // Exceptions thrown by game code inside engine callbacks are kept here (as Unity's console would show them).
         public static readonly List<Exception> exceptions = new();
         public static void LogException(Exception e)
@@ -81,39 +62,32 @@ namespace UnityEngine
             Console.Error.WriteLine(e);
         }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
     }
 
     public static partial class Gizmos
     {
         public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawRay(Ray r) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, E = 101, M = 109 }
+    public enum KeyCode { E = 101, M = 109 }
 
     public static partial class Input
     {
-        static readonly HashSet<KeyCode> held = new(), down = new(), up = new();
-        static Input() { EngineHost.OnEndOfFrame += () => { down.Clear(); up.Clear(); }; }
+        static readonly HashSet<KeyCode> held = new(), down = new();
+        static Input() { EngineHost.OnEndOfFrame += () => { down.Clear(); }; }
 
-        // Host API: presses or releases a key; Down/Up last until the end of the next frame.
+        // Host API: presses or releases a key; Down lasts until the end of the next frame.
         public static void SetKey(KeyCode key, bool pressed)
         {
             if (pressed && held.Add(key)) down.Add(key);
-            else if (!pressed && held.Remove(key)) up.Add(key);
+            else if (!pressed) held.Remove(key);
         }
-        internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); }
-        public static bool GetKey(KeyCode key) => held.Contains(key);
+        internal static void Clear() { held.Clear(); down.Clear(); }
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
     }
 
     public partial class ScriptableObject : Object

@@ -1,5 +1,4 @@
 // Stand-in for Unity's coroutine yields (host engine, not rebuilt): Coroutine and the Wait* instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -10,8 +9,6 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new();
         internal bool done;
         internal object wait;
@@ -51,19 +48,5 @@ namespace UnityEngine
                 return false;
             }
         }
-    }
-
-    public sealed partial class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 }

@@ -1,22 +1,18 @@
 // Stand-in for Unity's Animator and its types (host engine, not rebuilt): parameters and played states are kept, no clips run.
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { AnimatePhysics }
 
     public enum HumanBodyBones
     {
-        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
-        LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
-        LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
+        Hips, Spine, Neck, Head, LeftShoulder, RightShoulder, LeftHand, RightHand, LastBone = 55
     }
 
     public partial class Animator : Behaviour
     {
         const int MaxLayers = 8;
-        static readonly ConcurrentDictionary<int, string> hashNames = new ConcurrentDictionary<int, string>();
 
         public float speed = 1f;
         public bool applyRootMotion;
@@ -51,14 +47,11 @@ namespace UnityEngine
         int owner;
         string[] states = new string[MaxLayers];
         float[] stateStart = new float[MaxLayers];
-        float[] layerWeights = { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f };
-        Transform[] bones = new Transform[(int)HumanBodyBones.LastBone];
 
         public static int StringToHash(string name)
         {
             uint h = 2166136261;
             foreach (char c in name) h = (h ^ c) * 16777619;
-            hashNames[(int)h] = name;
             return (int)h;
         }
 
@@ -77,7 +70,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => Values[id] = value;
         // Damped: moves toward the value by deltaTime/dampTime of the remaining gap.
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(StringToHash(name), value, dampTime, deltaTime);
         public void SetFloat(int id, float value, float dampTime, float deltaTime)
         {
             float cur = GetFloat(id);
@@ -93,17 +85,12 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => Values[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => Get<int>(id);
 
         // A trigger stays set until ResetTrigger (no transitions consume it here).
-        public void SetTrigger(string name) => SetBool(name, true);
         public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
         public void ResetTrigger(int id) => SetBool(id, false);
         // Host/test side: whether the trigger is set.
         public bool IsTriggerSet(string name) => GetBool(name);
-        public bool IsTriggerSet(int id) => GetBool(id);
 
         // Records the state as the layer's current one (layer -1 means the base layer); null or "" empties the layer.
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
@@ -112,33 +99,17 @@ namespace UnityEngine
             states[layer] = string.IsNullOrEmpty(stateName) ? null : stateName;
             stateStart[layer] = Time.time - Mathf.Max(0f, normalizedTime);
         }
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
-            => Play(hashNames.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTime = 0f)
-            => Play(stateName, layer, normalizedTime);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTime = 0f)
-            => Play(stateHashName, layer, normalizedTime);
 
         // Clips are taken as one second long: normalizedTime counts seconds since Play, times speed.
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-            => new AnimatorStateInfo(states[layerIndex], (Time.time - stateStart[layerIndex]) * speed, speed);
+            => new AnimatorStateInfo(states[layerIndex], (Time.time - stateStart[layerIndex]) * speed);
 
         // One clip while a state plays on the layer, none while the layer is empty.
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-            => states[layerIndex] == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { weight = 1f } };
+            => states[layerIndex] == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo() };
 
-        public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => layerWeights[layerIndex];
-
-        // Host side: the bone mapping an avatar would give.
-        public void SetBoneTransform(HumanBodyBones bone, Transform t) => bones[(int)bone] = t;
-
-        // The host-set bone, else the descendant named after the bone (e.g. "RightHand"), else null.
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId)
-        {
-            if ((int)humanBoneId < bones.Length && bones[(int)humanBoneId] != null) return bones[(int)humanBoneId];
-            return FindChild(transform, humanBoneId.ToString());
-        }
+        // The descendant named after the bone (e.g. "RightHand"), else null.
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => FindChild(transform, humanBoneId.ToString());
 
         static Transform FindChild(Transform t, string name)
         {
@@ -157,33 +128,21 @@ namespace UnityEngine
     {
         readonly string state;
         public float normalizedTime { get; }
-        public float speed { get; }
-        public float length => 1f;
-        public int shortNameHash => state == null ? 0 : Animator.StringToHash(state);
-        public int fullPathHash => shortNameHash;
 
-        internal AnimatorStateInfo(string state, float normalizedTime, float speed)
+        internal AnimatorStateInfo(string state, float normalizedTime)
         {
             this.state = state;
             this.normalizedTime = normalizedTime;
-            this.speed = speed;
         }
 
         // Matches "State" or "Layer.State" against the state last played on the layer.
         public bool IsName(string name) => state != null && (name == state || name.EndsWith("." + state));
-        // States carry their name as tag.
-        public bool IsTag(string tag) => state != null && tag == state;
     }
 
-    public struct AnimatorClipInfo
-    {
-        public float weight;
-    }
+    public struct AnimatorClipInfo { }
 
     public partial class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

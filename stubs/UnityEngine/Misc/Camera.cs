@@ -6,8 +6,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
 
         // First enabled camera on an active object tagged "MainCamera".
         public static Camera main
@@ -21,8 +19,6 @@ namespace UnityEngine
         }
 
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         float TanHalf => Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 
@@ -39,25 +35,6 @@ namespace UnityEngine
             Vector3 v = WorldToViewportPoint(p);
             return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
-
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            float t = TanHalf;
-            var l = new Vector3((v.x * 2f - 1f) * v.z * t * aspect, (v.y * 2f - 1f) * v.z * t, v.z);
-            return transform.position + transform.rotation * l;
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 s)
-            => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
-
-        public Ray ViewportPointToRay(Vector3 v)
-        {
-            Vector3 o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
-            return new Ray(o, (o - transform.position).normalized);
-        }
-
-        public Ray ScreenPointToRay(Vector3 s)
-            => ViewportPointToRay(new Vector3(s.x / Screen.width, s.y / Screen.height, 0f));
 
         internal bool Sees(Vector3 p)
         {

@@ -6,7 +6,6 @@ namespace UnityEngine.UI
     public partial class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 
@@ -22,13 +21,9 @@ namespace UnityEngine.UI
     public partial class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
-    public partial class Selectable : Behaviour
-    {
-        public bool interactable = true;
-    }
+    public partial class Selectable : Behaviour { }
 
     // The host clicks with button.onClick.Invoke().
     public partial class Button : Selectable

@@ -10,11 +10,6 @@ namespace UnityEngine
 
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
-        public Bounds bounds
-        {
-            get { Vector3 lo, hi; Aabb(out lo, out hi); return new Bounds((lo + hi) * 0.5f, hi - lo); }
-        }
-
         // Takes part in queries and contacts.
         internal bool Live { get { return this && enabled && Shaped && gameObject.activeInHierarchy; } }
 

@@ -4,12 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-
-    public enum ObstacleAvoidanceType
-    {
-        NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance
-    }
+    public enum ObstacleAvoidanceType { LowQualityObstacleAvoidance, HighQualityObstacleAvoidance }
 
     public partial struct NavMeshHit
     {
@@ -23,14 +18,13 @@ namespace UnityEngine.AI
     public partial class NavMeshPath
     {
         internal Vector3[] pts = new Vector3[0];
-        public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
         public Vector3[] corners { get { return (Vector3[])pts.Clone(); } }
     }
 
     public static partial class NavMesh
     {
         public const int AllAreas = -1;
-        const float Inf = float.PositiveInfinity, Reach = 2f;
+        const float Reach = 2f;
 
         struct Area
         {
@@ -127,13 +121,11 @@ namespace UnityEngine.AI
         {
             NavMeshHit s, t;
             path.pts = new Vector3[0];
-            path.status = NavMeshPathStatus.PathInvalid;
             if (!SamplePosition(sourcePosition, out s, Reach, areaMask) || !SamplePosition(targetPosition, out t, Reach, areaMask))
             {
                 return false;
             }
             path.pts = new[] { s.position, t.position };
-            path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
 

@@ -5,14 +5,10 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum CollisionDetectionMode { ContinuousDynamic }
 
     [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
+    public enum RigidbodyConstraints { FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
 
     public partial class Rigidbody : Component
     {
@@ -107,6 +103,5 @@ namespace UnityEngine
         public Vector3 relativeVelocity;
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Transform transform { get { Rigidbody r = rigidbody; return r ? r.transform : collider.transform; } }
-        public GameObject gameObject { get { return transform.gameObject; } }
     }
 }
