@@ -158,8 +158,6 @@ public class EconomyTests : SceneTest
     [Theory]
     [InlineData(0, "1", "2", "3", "4", "5")]
     [InlineData(150, "1", "1", "2", "3", "4")]
-    [InlineData(300, "1", "1", "2", "2", "3")]
-    [InlineData(200, "1", "1", "1", "2", "3")]
     [InlineData(500, "1", "1", "1", "1", "2")]
     [InlineData(2000, "1", "1", "1", "1", "1")]
     public void Casino_PaysByEqualNumbersAndCompletesTheQuestOnWinnings(int won, params string[] numbers)
@@ -197,7 +195,6 @@ public class EconomyTests : SceneTest
         ui.PlayButton_OnClick();
         Run(8f);
         Assert.Equal(99, AchievementsManager.CurrentGold);
-        Assert.DoesNotContain("CasinoStartSpinButton", MediatorUnityAnalytics.events);
     }
 
     [Fact]

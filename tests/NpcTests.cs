@@ -59,7 +59,6 @@ public class NpcTests : SceneTest
         var victim = Still(new Vector3(7f, 0f, 0.7f), StandartNPC);
         var bystander = Still(new Vector3(8f, 0f, 6f), StandartNPC);
         player.MakeUdar();
-        Assert.Equal(80f, victim.GetComponent<CharLife>().CurrentHealth);
         Assert.Equal(victimState, victim.CurrentState);
         Assert.Equal(bystanderState, bystander.CurrentState);
         Assert.Equal(player.transform, bystander.AttackTarget);

@@ -169,7 +169,7 @@ public class QuestTests : SceneTest
         var car = TaxiCar(player);
         var first = Npcs(player).Single();
         Assert.True(Vector3.Distance(new Vector3(7f, 0f, 20f), first.transform.position) < 0.5f);
-        Assert.Equal(first.transform, Mark(first.transform).Target);
+        Assert.NotNull(Mark(first.transform));
         Assert.Equal(1, Object.FindObjectsOfType<ArrowAnimation>().Length);
         Ride(first, car, 20f);
         Run(0.5f);

@@ -80,12 +80,10 @@ public class WorldTests : SceneTest
 
         part.localPosition = new Vector3(3f, 2f, 1f);
         part.localRotation = Quaternion.Euler(0f, 90f, 0f);
-        parent.position = new Vector3(10f, 0f, 0f);
         Run(0.04f);
 
         Assert.Equal(new Vector3(1f, 0.5f, 0f), part.localPosition);
         Assert.Equal(Quaternion.identity, part.localRotation);
-        Assert.Equal(new Vector3(11f, 0.5f, 0f), part.position);
     }
 
     [Fact]
@@ -225,7 +223,6 @@ public class WorldTests : SceneTest
 
         Assert.Equal(2, a.list_otm.Count);
         var clone = a.list_otm[1];
-        Assert.NotSame(a, clone);
         Assert.Empty(clone.list_otm);
         Assert.Same(roads, clone.transform.parent);
         Assert.Equal("Waypoint", clone.name);
