@@ -422,6 +422,7 @@ public class AICharacter : MonoBehaviour
 
     public void Follow(Vector3 point)
     {
+        _followTarget = null;
         _followPoint = point;
         ChangeState(AICharacterState.Follow);
     }

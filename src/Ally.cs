@@ -61,7 +61,7 @@ public class Ally : MonoBehaviour
                     _attackTarget = attacker.transform;
                 }
             }
-            if (damager.GetComponentInParent<CharLife>().Equals(_ally.GetComponent<CharLife>()))
+            if (damager.GetComponentInParent<CharLife>() != null && damager.GetComponentInParent<CharLife>().Equals(_ally.GetComponent<CharLife>()))
             {
                 if (victum != null && !victum.Equals(GetComponent<CharLife>()))
                 {

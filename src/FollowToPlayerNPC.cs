@@ -18,7 +18,10 @@ public class FollowToPlayerNPC : MonoBehaviour
         if (!ai)
             ai = GetComponent<AICharacter>();
         if (ai.CurrentState == AICharacterState.Neutral)
+        {
             ai.Stop();
+            ai.FollowPoint = Vector3.zero;
+        }
         if (!player)
         {
             GameObject go = GameObject.FindGameObjectWithTag("Player");

@@ -202,7 +202,7 @@ public class Generator : MonoBehaviour
         List<GameObject> gameObjects = new List<GameObject>();
         bool isInstance = false;
 
-        foreach (var prefab in prefabs)
+        for (int p = 0; p < prefabs.Length; p++)
         {
             for (int i = 0; i < limit; i++)
             {
@@ -210,9 +210,9 @@ public class Generator : MonoBehaviour
                 dataObject.functionInstanceGameObect = FunctionInstanceGameObect;
                 dataObject.functionResetGameObect = FunctionResetGameObect;
                 dataObject.position = Vector3.zero;
-                dataObject.prefab = prefabs[i];
+                dataObject.prefab = prefabs[p];
                 dataObject.rotation = Quaternion.identity;
-                Transform transformObject = GetObject(i, dataObject, out isInstance);
+                Transform transformObject = GetObject(p, dataObject, out isInstance);
 
                 this.spawnedObjects.Add(transformObject);
                 gameObjects.Add(transformObject.gameObject);

@@ -138,7 +138,7 @@ public class JobsGenerator : MonoBehaviour
     {
         if (rating < 0)
         {
-            rating = rating / 2;
+            SetRating(rating / 2);
         }
 
         MediatorUnityAnalytics.ShowRewardedVideo();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// A map icon placed at its Target's x/z times mapScale; hidden while it has no active target.
+// A map icon placed at its Target's x/z times mapScale; hidden while it has no target.
 public class MiniMapMark : MonoBehaviour
 {
     public Transform Target;
@@ -26,7 +26,7 @@ public class MiniMapMark : MonoBehaviour
 
     void LateUpdate()
     {
-        bool show = Target && Target.gameObject.activeInHierarchy;
+        bool show = Target;
         Image.enabled = show;
         if (show)
             GetComponent<RectTransform>().anchoredPosition = new Vector2(Target.position.x, Target.position.z) * mapScale;

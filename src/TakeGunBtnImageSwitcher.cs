@@ -36,5 +36,18 @@ public class TakeGunBtnImageSwitcher : MonoBehaviour
                 _playerPersonal = GameObject.FindGameObjectWithTag("Player").GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonCharacter>();
             }
         }
+        else
+        {
+            switch (_playerPersonal.currentWeapon.weaponID)
+            {
+                case Weapon.WeaponID.knife: _btnImage.sprite = _knifeIcon; break;
+                case Weapon.WeaponID.pistol: _btnImage.sprite = _pistolIcon; break;
+                case Weapon.WeaponID.shotgun: _btnImage.sprite = _shotgunIcon; break;
+                case Weapon.WeaponID.automatic: _btnImage.sprite = _automateIcon; break;
+                case Weapon.WeaponID.rocketgun: _btnImage.sprite = _rocketlunchIcon; break;
+                case Weapon.WeaponID.molotov: _btnImage.sprite = _molotovlunchIcon; break;
+                default: _btnImage.sprite = _defIcon; break;
+            }
+        }
     }
 }

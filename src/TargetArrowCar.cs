@@ -9,7 +9,8 @@ public class TargetArrowCar : MonoBehaviour
 	void Start ()
 	{
 		JoinArrow.TargetArrowCar (gameObject, type, isBigCar);
-		Destroy (this);
+		if (!destroyIsQuestComplete)
+			Destroy (this);
 	}
 
     void OnEnable()

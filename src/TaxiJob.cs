@@ -212,6 +212,8 @@ public class TaxiJob : MonoBehaviour{
 		passenger_charLige = npc_human.GetComponent<CharLife>();
 		tr_passenger = npc_human.transform;
 		botAIChar = npc_human.GetComponent<AICharacter>();
+		_thirdPersonCharacter = null;
+		_aiCharacter = null;
 		
 		tr_playerCar = _targetCar;
 		

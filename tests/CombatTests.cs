@@ -83,11 +83,13 @@ public class CombatTests : SceneTest
         Assert.Equal(100f, away.CurrentHealth);
     }
 
-    // A fireball is made at the casting hand, thrown at the target and hurts it (a shield in the arm lets 0.3 pass).
+    // A fireball is made at the casting hand, thrown at the target and hurts it (a shield in the arm lets 0.3 pass);
+    // thrown at a target without CharLife (a car) it flies straight ahead, free of the hand, and hurts whoever stands there.
     [Theory]
-    [InlineData(false, 90f)]
-    [InlineData(true, 97f)]
-    public void MagicBallIsCastFromTheHandAndHurts(bool shield, float health)
+    [InlineData(false, true, 90f)]
+    [InlineData(true, true, 97f)]
+    [InlineData(false, false, 90f)]
+    public void MagicBallIsCastFromTheHandAndHurts(bool shield, bool targetHasLife, float health)
     {
         CityScene.Ground();
         var ball = EngineHost.Prefab(new GameObject("MagicBall"));
@@ -122,7 +124,14 @@ public class CombatTests : SceneTest
         var made = Object.FindObjectOfType<MagicBall>();
         Assert.Equal(animator.GetBoneTransform(HumanBodyBones.RightHand).position, made.transform.position);
         Run(0.2f);
-        mage.SendMessage("OnThrowMagicBall");
+        if (targetHasLife)
+        {
+            mage.SendMessage("OnThrowMagicBall");
+        }
+        else
+        {
+            ((MagicAttack)mage.TPC.currentWeapon).OnThrowMagicBall(null);
+        }
         var life = victim.GetComponent<CharLife>();
         for (int i = 0; i < 40 && life.CurrentHealth == 100f; i++)
         {
@@ -130,6 +139,7 @@ public class CombatTests : SceneTest
         }
         Assert.Equal(health, life.CurrentHealth, 0.01f);
         Assert.True(made.transform.Find("Blast").gameObject.activeSelf);
+        Assert.True(Vector3.Distance(animator.GetBoneTransform(HumanBodyBones.RightHand).position, made.transform.position) > 1f);
     }
 
     [Fact]

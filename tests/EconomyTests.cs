@@ -115,6 +115,7 @@ public class EconomyTests : SceneTest
         Assert.Equal(Color.red, jobs.ratingText.color);
         jobs.PromoLook();
         Assert.Equal(-2, JobsGenerator.rating);
+        Assert.Equal(-2, PlayerPrefs.GetInt("SuperManRating"));
     }
 
     // The casino with its door at the origin and five barrels of three elements each; every element of barrel i shows numbers[i].

@@ -101,6 +101,23 @@ public class NpcTests : SceneTest
         Assert.Equal(other.transform, ally.AttackTarget);
     }
 
+    // A driverless car runs a passer-by down while an Ally is about: the Ally has no one to attack, the victim dies.
+    [Fact]
+    public void CarRunsDownAPasserByBesideAnAlly()
+    {
+        Hero(new Vector3(7f, 0f, 0f));
+        var prefab = CityScene.NpcPrefab(StandartNPC);
+        CityScene.Serialized(prefab.AddComponent<Ally>(), "_isHelpingAttack", true);
+        var ally = Object.Instantiate(prefab, new Vector3(-7f, 0f, 0f), Quaternion.identity).GetComponent<AICharacter>();
+        var victim = Still(new Vector3(3f, 0f, 9f), StandartNPC);
+        victim.GetComponent<CharLife>().currentHealth = 20f;
+        CityScene.Car(new Vector3(3f, 0f, 5.5f)).GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 9f);
+        Run(2f);
+        Assert.Equal(0f, victim.GetComponent<CharLife>().CurrentHealth);
+        Assert.False(victim.enabled);
+        Assert.Equal(AICharacterState.Follow, ally.CurrentState);
+    }
+
     [Fact]
     public void NpcShootsThePlayerAndReturnsWhenHeDies()
     {
@@ -194,7 +211,7 @@ public class NpcTests : SceneTest
     }
 
     [Fact]
-    public void NpcFollowsItsTargetUntilItIsGone()
+    public void NpcFollowsItsTargetOrAPointUntilItIsGone()
     {
         CityScene.Ground();
         var leader = CityScene.Npc(new Vector3(7f, 0f, 0f), StandartNPC);
@@ -205,6 +222,11 @@ public class NpcTests : SceneTest
         Assert.Equal(AICharacterState.Follow, npc.CurrentState);
         Assert.True(Vector3.Distance(leader.transform.position, npc.FollowPoint) < 0.1f);
         Assert.True(npc.transform.position.x > -6f);
+        var point = new Vector3(-7f, 0f, -20f);
+        npc.Follow(point);
+        Run(1f);
+        Assert.Equal(point, npc.FollowPoint);
+        npc.Follow(leader.transform);
         Object.Destroy(leader.gameObject);
         Run(0.1f);
         Assert.Equal(AICharacterState.Neutral, npc.CurrentState);

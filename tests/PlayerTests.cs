@@ -214,7 +214,7 @@ public class PlayerTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void RangedWeaponTurnsOnAimModeOutlinesAndLinesTheTargetAndSwitchesTheFireIcon()
+    public void RangedWeaponTurnsOnAimModeOutlinesAndLinesTheTargetAndSwitchesTheButtonIcons()
     {
         var player = Player(CityScene.WeaponPrefab(Weapon.WeaponID.pistol));
         var target = Npc(10f);
@@ -232,6 +232,11 @@ public class PlayerTests : SceneTest, IDisposable
         Sprite fist = new Sprite(), fire = new Sprite();
         CityScene.Serialized(icons, "_fistIcon", fist);
         CityScene.Serialized(icons, "_fireIcon", fire);
+        var gunButton = new GameObject("TakeGunButton", typeof(Image));
+        var gunIcons = gunButton.AddComponent<TakeGunBtnImageSwitcher>();
+        Sprite defIcon = new Sprite(), pistolIcon = new Sprite();
+        CityScene.Serialized(gunIcons, "_defIcon", defIcon);
+        CityScene.Serialized(gunIcons, "_pistolIcon", pistolIcon);
         var outline = new GameObject("Outline").AddComponent<OutlineTargetingObject>();
         CityScene.Serialized(outline, "baseOutlineMaterial", new Material((Shader)null) { name = "outline" });
         Run(1f);
@@ -245,6 +250,7 @@ public class PlayerTests : SceneTest, IDisposable
         Assert.False(crosshair.GetComponent<Image>().enabled);
         Assert.Equal("outline", body.sharedMaterial.name);
         Assert.Same(fire, fireButton.GetComponent<Image>().sprite);
+        Assert.Same(pistolIcon, gunButton.GetComponent<Image>().sprite);
         // The spine turns the gun onto the target: the line from the fire spot passes it.
         Vector3 from = line.GetPosition(0), along = line.GetPosition(1) - from;
         Assert.Equal(((RangedWeapon)player.currentWeapon).fireSpot.position, from);
@@ -255,6 +261,7 @@ public class PlayerTests : SceneTest, IDisposable
         Assert.False(TargetImage.IsAimModeOn);
         Assert.Same(skin, body.sharedMaterial);
         Assert.Same(fist, fireButton.GetComponent<Image>().sprite);
+        Assert.Same(defIcon, gunButton.GetComponent<Image>().sprite);
         Assert.Equal(Vector3.zero, line.GetPosition(1));
     }
 }

@@ -104,11 +104,11 @@ public class QuestTests : SceneTest
     {
         City();
         var gen = new GameObject("Generator").AddComponent<Generator>();
-        gen.prefabs = new[] { CityScene.Car(Vector3.zero, true).transform, CityScene.Car(Vector3.zero, true).transform };
+        gen.prefabs = new[] { CityScene.Car(Vector3.zero, true).transform, CityScene.Car(Vector3.zero, true).transform, CityScene.Car(Vector3.zero, true).transform };
         gen.limit = 2;
         gen.SpawnAndHideAllObjects(gen.prefabs);
+        Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal(2, gen.pollObjects[i].Count));
         var pool = gen.pollObjects.Values.SelectMany(l => l).ToArray();
-        Assert.Equal(4, pool.Length);
         Assert.All(pool, t => Assert.False(t.gameObject.activeSelf));
         gen.StartGenerate();
         Run(6f);
@@ -119,7 +119,7 @@ public class QuestTests : SceneTest
         Assert.True(Vector3.Distance(active[0].position, active[1].position) > 10f);
         active[0].gameObject.SetActive(false);
         Run(6f);
-        Assert.Equal(4, gen.pollObjects.Values.Sum(l => l.Count));
+        Assert.Equal(6, gen.pollObjects.Values.Sum(l => l.Count));
         Assert.Equal(2, pool.Count(t => t.gameObject.activeSelf));
         Assert.Equal(2, Object.FindObjectsOfType<CarLife>().Length);
     }
@@ -135,48 +135,49 @@ public class QuestTests : SceneTest
         return car;
     }
 
-    static void Ride(CharLife passenger, GameObject car, float z)
+    static void Ride(CharLife passenger, GameObject car, float from, float to)
     {
-        car.transform.position = new Vector3(3f, 0f, z);
+        car.transform.position = new Vector3(3f, 0f, from);
         Run(3f);
         Assert.False(passenger.gameObject.activeSelf);
-        car.transform.position = new Vector3(3f, 0f, z + 70f);
+        car.transform.position = new Vector3(3f, 0f, to);
         Run(0.5f);
         Assert.True(passenger.gameObject.activeSelf);
         Assert.True(Vector3.Distance(passenger.transform.position, car.transform.position) < 2f);
     }
 
-    // A taxi quest with a route per start z, each ending 70 m further on.
-    static BaseQuest TaxiQuest(params float[] routes)
+    // A taxi quest with a route per start and end z.
+    static BaseQuest TaxiQuest(params (float from, float to)[] routes)
     {
         var quest = new GameObject("Quest").AddComponent<BaseQuest>();
         var go = Obj("Taxi", Vector3.zero, quest.transform);
         go.SetActive(false);
         var job = go.AddComponent<TaxiJob>();
-        job.positions = routes.Select(z => new TaxiJob.DataPositions { startPosition = Obj("Start", new Vector3(7f, 0f, z)), endPosition = Obj("End", new Vector3(3f, 0f, z + 70f)) }).ToArray();
+        job.positions = routes.Select(r => new TaxiJob.DataPositions { startPosition = Obj("Start", new Vector3(7f, 0f, r.from)), endPosition = Obj("End", new Vector3(3f, 0f, r.to)) }).ToArray();
         go.SetActive(true);
         return quest;
     }
 
     // Job 20: passenger with arrow and map mark boards, is dropped at the end, next route; the last one completes the quest.
+    // The second waits 10 m from where the first was dropped, and it is he who walks to the car.
     [Fact]
     public void TaxiQuestCarriesPassengersOverAllRoutes()
     {
         var player = City();
         bool? result = null;
         GTAQuestSystem.OnQuestCompleted += r => result = r;
-        var quest = TaxiQuest(20f, -60f);
+        var quest = TaxiQuest((-20f, 10f), (0f, 70f));
         var car = TaxiCar(player);
         var first = Npcs(player).Single();
-        Assert.True(Vector3.Distance(new Vector3(7f, 0f, 20f), first.transform.position) < 0.5f);
+        Assert.True(Vector3.Distance(new Vector3(7f, 0f, -20f), first.transform.position) < 0.5f);
         Assert.NotNull(Mark(first.transform));
         Assert.Equal(1, Object.FindObjectsOfType<ArrowAnimation>().Length);
-        Ride(first, car, 20f);
+        Ride(first, car, -20f, 10f);
         Run(0.5f);
         Assert.Null(result);
         Assert.Null(Mark(first.transform));
         var second = Npcs(player).Single(c => c != first);
-        Ride(second, car, -60f);
+        Ride(second, car, 0f, 70f);
         Run(0.5f);
         Assert.True(result);
         Assert.True(quest == null);
@@ -189,7 +190,7 @@ public class QuestTests : SceneTest
         var player = City();
         bool? result = null;
         GTAQuestSystem.OnQuestCompleted += r => result = r;
-        var quest = TaxiQuest(20f);
+        var quest = TaxiQuest((20f, 90f));
         Run(1f);
         Npcs(player).Single().TakeDamage(1000f);
         Run(0.5f);
@@ -197,7 +198,13 @@ public class QuestTests : SceneTest
         Assert.True(quest == null);
     }
 
-    // Job 21: endless rides, gold and a notification for each, a minimap mark on the waiting passenger.
+    static TaxiPermanently.DataPositions Route(float from, float to)
+    {
+        return new TaxiPermanently.DataPositions { startPosition = Obj("Start", new Vector3(7f, 0f, from)), endPosition = Obj("End", new Vector3(3f, 0f, to)) };
+    }
+
+    // Job 21: endless rides, gold and a notification for each, a minimap mark on the waiting passenger, shown while he
+    // is hidden 80 m from the camera. The next waits 10 m from where the first was dropped, and it is he who walks to the car.
     [Fact]
     public void TaxiForGoodPaysEachRideAndCallsTheNext()
     {
@@ -206,19 +213,19 @@ public class QuestTests : SceneTest
         var go = Obj("Taxi", Vector3.zero);
         go.SetActive(false);
         var taxi = go.AddComponent<TaxiPermanently>();
-        taxi.positions = new[] { new TaxiPermanently.DataPositions { startPosition = Obj("Start", new Vector3(7f, 0f, 20f)), endPosition = Obj("End", new Vector3(3f, 0f, 90f)) } };
+        taxi.positions = new[] { Route(80f, 10f), Route(20f, 90f) };
         go.SetActive(true);
-        var car = TaxiCar(player);
         var first = Npcs(player).Single();
-        Assert.NotNull(Mark(first.transform));
-        Ride(first, car, 20f);
+        var car = TaxiCar(player);
+        Assert.False(first.gameObject.activeSelf);
+        Assert.True(Mark(first.transform).Image.enabled);
+        Ride(first, car, 80f, 10f);
         Assert.Equal(100, AchievementsManager.CurrentGold);
         Assert.Equal("Gold earned: 100", Object.FindObjectOfType<UINotification>().text.text);
-        car.transform.position = new Vector3(3f, 0f, -20f);
         Run(5f);
         var next = Npcs(player).Single(c => c != first);
         Assert.True(Vector3.Distance(new Vector3(7f, 0f, 20f), next.transform.position) < 0.5f);
-        Ride(next, car, 20f);
+        Ride(next, car, 20f, 90f);
         Assert.Equal(200, AchievementsManager.CurrentGold);
     }
 
@@ -232,7 +239,8 @@ public class QuestTests : SceneTest
         return go.AddComponent<T>();
     }
 
-    // Job 22: the quest root holds the start point, the fire, the NPC capsules and the end point (FireQuestHelper).
+    // Job 22: the quest root holds the start point, the fire, the NPC capsules and the end point (FireQuestHelper);
+    // the NPCs wait at their capsules until the player comes near.
     [Fact]
     public void FireQuestSavesTheNpcsBroughtToTheEndPoint()
     {
@@ -254,12 +262,13 @@ public class QuestTests : SceneTest
         Assert.Empty(Npcs(player));
         Assert.False(helper.markEndPoint.enabled);
         player.transform.position = new Vector3(7f, 0f, 30f);
-        Run(1f);
+        Run(4f);
         Assert.True(start.damageAreas.activeSelf);
         Assert.False(start.gameObject.activeSelf);
         Assert.False(basePoint.enabled);
         var npcs = Npcs(player);
         Assert.Equal(2, npcs.Length);
+        Assert.All(npcs, n => Assert.InRange(n.transform.position.z, 35.5f, 36.5f));
         Assert.All(npcs, n => Assert.NotNull(Mark(n.transform)));
         Assert.Equal(2, Object.FindObjectsOfType<ArrowAnimation>().Length);
         player.transform.position = new Vector3(7f, 0f, 33f);
@@ -314,20 +323,23 @@ public class QuestTests : SceneTest
         Assert.NotNull(system.CurrentBaseEventQuest);
     }
 
-    // Job 27: TargetArrowCar makes its arrow and removes itself at once (so its quest hook ends too, as in the first commit).
+    // Job 27: a TargetArrowCar marked destroyIsQuestComplete stays to take its car away when a quest completes.
     [Fact]
     public void ArrowsBobOverTheirTargetsAndGoWithThemMarksFollow()
     {
         City();
         var car = CityScene.Car(new Vector3(2f, 0f, 20f));
-        car.AddComponent<TargetArrowCar>().type = JoinArrow.ColorArrow.RED;
+        car.SetActive(false);
+        var carTarget = car.AddComponent<TargetArrowCar>();
+        carTarget.type = JoinArrow.ColorArrow.RED;
+        carTarget.destroyIsQuestComplete = true;
+        car.SetActive(true);
         var npc = CityScene.Npc(new Vector3(7f, 0f, 10f), CharacterFraction.StandartNPC).gameObject;
         npc.AddComponent<TargetArrowNPC>().type = JoinArrow.ColorArrow.GREEN;
         npc.AddComponent<IsQuestCompleteThenDestroyGO>();
         var map = npc.AddComponent<IndicateObjOnMap>();
         map.Color = Color.blue;
         Run(0.5f);
-        Assert.Null(car.GetComponent<TargetArrowCar>());
         var arrows = Object.FindObjectsOfType<ArrowAnimation>();
         var carArrow = arrows.Single(a => a.targetGoal == car.transform);
         var npcArrow = arrows.Single(a => a.targetGoal == npc.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Hips));
@@ -344,8 +356,8 @@ public class QuestTests : SceneTest
         Run(0.1f);
         Assert.Equal(car.transform.position + Vector3.up * 3f, carArrow.transform.position);
         new GameObject("Quest").AddComponent<BaseQuest>().Completed(true);
-        Object.Destroy(car);
         Run(0.1f);
+        Assert.True(car == null);
         Assert.True(npc == null);
         Assert.Empty(Object.FindObjectsOfType<ArrowAnimation>());
         Assert.False(mark.isActiveAndEnabled);
