@@ -165,6 +165,11 @@ public class AICharacter : MonoBehaviour
             return;
         }
 
+        if (CurrentState == AICharacterState.RunnigMansWayPoints)
+        {
+            ChangeState(AICharacterState.RunnigMansWayPoints);
+        }
+
         _currentAIBehaviour.OnFixedUpdate();
 
         MoveToPoint(FollowPoint, CurrentSpeed);
@@ -519,6 +524,7 @@ public class AICharacter : MonoBehaviour
                 }
             case (AICharacterState.RunnigMansWayPoints):
                 {
+                    _currentAIBehaviour = new CharacterAIBehaviour.OnFixedUpdate.NothingBehaviour(this);
                     if (pointsEscape == null)
                     {
                         pointsEscape = GameObject.Find("pointsEscape").transform.GetComponentsInChildren<Transform>();
@@ -537,7 +543,7 @@ public class AICharacter : MonoBehaviour
                         _player = GameObject.FindGameObjectWithTag("Player").transform;
                     }
 
-                    if ((transform.position - _player.position).sqrMagnitude < 1.5f)
+                    if (_player != null && (transform.position - _player.position).sqrMagnitude < 1.5f)
                     {
                         Attack(_player);
                         break;

@@ -211,6 +211,25 @@ public class NpcTests : SceneTest
     }
 
     [Fact]
+    public void NpcRunsThePointsEscapeInTurn()
+    {
+        CityScene.Ground();
+        var points = new GameObject("pointsEscape").transform;
+        points.position = new Vector3(7f, 0f, 2f);
+        var far = new GameObject("far").transform;
+        far.SetParent(points);
+        far.position = new Vector3(7f, 0f, 12f);
+        var npc = CityScene.Npc(new Vector3(7f, 0f, 0f), StandartNPC);
+        Run(0.1f);
+        npc.ChangeState(AICharacterState.RunnigMansWayPoints);
+        Run(2f);
+        Assert.Equal(far.position, npc.FollowPoint);
+        Run(1f);
+        Assert.Equal(points.position, npc.FollowPoint);
+        Assert.Equal(npc.runSpeed, npc.CurrentSpeed);
+    }
+
+    [Fact]
     public void NpcFollowsItsTargetOrAPointUntilItIsGone()
     {
         CityScene.Ground();
