@@ -58,6 +58,12 @@ public class EventQuestSystem : MonoBehaviour
             }
         }
 
+        if (visibleQuestPoints.Count == 0)
+        {
+            _eventQuestActivated = false;
+            return;
+        }
+
         EventQuestPoint eventQuestPoint = visibleQuestPoints[Random.Range(0, visibleQuestPoints.Count)];
         EventQuestPoint.EventQuestTypeAvailable[] pointQuestTypes = eventQuestPoint.questType;
 
