@@ -22,10 +22,13 @@ public class FractionMap : ScriptableObject
                 instance = CreateInstance<FractionMap>();
             }
 
-            int factionLength = Enum.GetNames(typeof(CharacterFraction)).Length;
+            if (instance.fractionRelations == null)
+            {
+                int factionLength = Enum.GetNames(typeof(CharacterFraction)).Length;
 
-            instance.fractionRelations = new CharacterRelation[factionLength, factionLength];
-            instance.Load();
+                instance.fractionRelations = new CharacterRelation[factionLength, factionLength];
+                instance.Load();
+            }
             return instance;
         }
     }

@@ -26,9 +26,7 @@ public class NpcTests : SceneTest
 
     static void Relation(CharacterFraction a, CharacterFraction b, float fear, float respect = 0f)
     {
-        var map = FractionMap.Instance;
-        map.SetRelation(a, b, new CharacterRelation { fear = fear, respect = respect });
-        map.Save();
+        FractionMap.Instance.SetRelation(a, b, new CharacterRelation { fear = fear, respect = respect });
     }
 
     [Fact]
