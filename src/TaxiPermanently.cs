@@ -147,6 +147,8 @@ public class TaxiPermanently : MonoBehaviour{
 			
 			indexPosition = 0;
 			
+			isWaitNextCar = true;
+			
 			return;
 			
 		}

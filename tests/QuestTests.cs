@@ -205,6 +205,7 @@ public class QuestTests : SceneTest
 
     // Job 21: endless rides, gold and a notification for each, a minimap mark on the waiting passenger, shown while he
     // is hidden 80 m from the camera. The next waits 10 m from where the first was dropped, and it is he who walks to the car.
+    // A passenger killed is followed by the next.
     [Fact]
     public void TaxiForGoodPaysEachRideAndCallsTheNext()
     {
@@ -227,6 +228,11 @@ public class QuestTests : SceneTest
         Assert.True(Vector3.Distance(new Vector3(7f, 0f, 20f), next.transform.position) < 0.5f);
         Ride(next, car, 20f, 90f);
         Assert.Equal(200, AchievementsManager.CurrentGold);
+        Run(5f);
+        Npcs(player).Single(c => c != first && c != next).TakeDamage(1000f);
+        car.transform.position = new Vector3(3f, 0f, 35f);
+        Run(5.5f);
+        Assert.Single(Npcs(player), c => c.CurrentHealth > 0);
     }
 
     static T Sphere<T>(string name, Vector3 position, Transform parent, float radius) where T : Component
