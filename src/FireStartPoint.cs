@@ -26,7 +26,7 @@ public class FireStartPoint : MonoBehaviour
     {
         while (true)
         {
-            if (player == null)
+            if (player == null && GameObject.FindGameObjectWithTag("Player") != null)
             {
                 player = GameObject.FindGameObjectWithTag("Player").transform;
             }

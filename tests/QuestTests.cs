@@ -246,7 +246,7 @@ public class QuestTests : SceneTest
     }
 
     // Job 22: the quest root holds the start point, the fire, the NPC capsules and the end point (FireQuestHelper);
-    // the NPCs wait at their capsules until the player comes near.
+    // the start point finds the player once he is there; the NPCs wait at their capsules until the player comes near.
     [Fact]
     public void FireQuestSavesTheNpcsBroughtToTheEndPoint()
     {
@@ -264,6 +264,9 @@ public class QuestTests : SceneTest
         helper.markEndPoint = helper.gameObject.AddComponent<IndicateObjOnMap>();
         helper.markBasePoint = basePoint;
         start.fireQuestHelper = helper;
+        player.tag = "Untagged";
+        Run(0.5f);
+        player.tag = "Player";
         Run(1f);
         Assert.Empty(Npcs(player));
         Assert.False(helper.markEndPoint.enabled);
