@@ -110,13 +110,13 @@ public class JobsGenerator : MonoBehaviour
         if (index == 0)
         {
             messageDestrEnems.GetComponent<Text>().text = "Destroy Enemie";
-            curJob = Instantiate(prefs[index], points[UnityEngine.Random.Range(0, points.Length - 1)], new Quaternion());
+            curJob = Instantiate(prefs[index], points[UnityEngine.Random.Range(0, points.Length)], new Quaternion());
         }
         if (index == 1)
         {
             messageDestrEnems.GetComponent<Text>().text = "Stop The Car!";
             CarWayPoint[] p = FindObjectsOfType<CarWayPoint>();
-            CarWayPoint e = p[UnityEngine.Random.Range(0, p.Length - 1)];
+            CarWayPoint e = p[UnityEngine.Random.Range(0, p.Length)];
             curJob = Instantiate(prefs[index], e.transform.position, new Quaternion());
             curJob.LookAt(e.list_otm[0].transform.position);
             curJob.GetComponent<Rigidbody>().velocity = curJob.forward * 10;
