@@ -40,6 +40,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
                 _carTransform = _vehicle.transform;
                 _carRigidbody = _vehicle.GetComponent<Rigidbody>();
                 _currentWayPoint = null;
+                currentPathProgress = -1;
                 _driverSitPlaceOffsetByZ = _characterController.SitInCarController.CurrentCar.DriverSeatPlace.localPosition.z;
             }
 
