@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // A notification that hides after some seconds; clicking it calls onClick.
-// A plain one is made in code when the scene has none.
+// A plain one is made in code, on the scene's canvas, when the scene has none.
 public class UINotification : MonoBehaviour
 {
     static UINotification instance;
@@ -28,6 +28,10 @@ public class UINotification : MonoBehaviour
         if (!instance)
         {
             var go = new GameObject("UINotification", typeof(RectTransform));
+            var canvas = FindObjectOfType<Canvas>();
+            if (!canvas)
+                canvas = new GameObject("Canvas", typeof(RectTransform), typeof(GraphicRaycaster)).AddComponent<Canvas>();
+            go.transform.SetParent(canvas.transform, false);
             instance = go.AddComponent<UINotification>();
             instance.button = go.AddComponent<Button>();
             var iconGo = new GameObject("Icon", typeof(RectTransform));

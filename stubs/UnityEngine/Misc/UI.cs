@@ -1,8 +1,16 @@
-// Stand-in for Unity's UnityEngine.UI (host engine, not rebuilt): Graphic, Image, Text, Selectable, Button; nothing is drawn.
+// Stand-in for Unity's UnityEngine.UI (host engine, not rebuilt): Canvas, GraphicRaycaster, Graphic, Image, Text, Selectable,
+// Button; nothing is drawn.
 using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public partial class Canvas : Behaviour { }
+}
 
 namespace UnityEngine.UI
 {
+    public partial class GraphicRaycaster : Behaviour { }
+
     public partial class Graphic : Behaviour
     {
         public Color color = Color.white;
