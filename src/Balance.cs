@@ -8,7 +8,7 @@ public class Balance : MonoBehaviour
 
     private void Start()
     {
-        balance = PlayerPrefs.GetInt("balance");
+        balance = PlayerPrefs.GetInt("balance", balance);
 
         txt = GetComponent<Text>();
 

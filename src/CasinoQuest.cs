@@ -22,13 +22,14 @@ public class CasinoQuest : MonoBehaviour
     {
         CasinoController.Instance.OnWonMoney -= WonMoney;
         CasinoController.Instance.OnLostMoney -= LostMoney;
-
+        CasinoController.Instance.OnLeaveCasino -= LeaveCasino;
     }
 
     void OnDestroy()
     {
         CasinoController.Instance.OnWonMoney -= WonMoney;
         CasinoController.Instance.OnLostMoney -= LostMoney;
+        CasinoController.Instance.OnLeaveCasino -= LeaveCasino;
     }
 
     // Update is called once per frame

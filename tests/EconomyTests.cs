@@ -156,6 +156,18 @@ public class EconomyTests : SceneTest
         Assert.False(quest.result);
     }
 
+    [Fact]
+    public void CasinoQuest_OnceDisabledIsNotFailedByLeaving()
+    {
+        var casino = Casino("1", "2", "3", "4", "5");
+        var quest = new GameObject("CasinoQuest").AddComponent<Quest>();
+        quest.gameObject.AddComponent<CasinoQuest>().enabled = false;
+        Run(0.1f);
+        casino.Show();
+        casino.Close();
+        Assert.Null(quest.result);
+    }
+
     [Theory]
     [InlineData(0, "1", "2", "3", "4", "5")]
     [InlineData(150, "1", "1", "2", "3", "4")]
@@ -291,6 +303,17 @@ public class EconomyTests : SceneTest
         Assert.Equal("50", balance.text);
         Assert.Equal("200", patrons.text);
         Assert.Equal(50, PlayerPrefs.GetInt("balance"));
+    }
+
+    [Fact]
+    public void Balance_FirstLaunchKeepsTheStartingThousand()
+    {
+        Balance.balance = 1000; // as the game starts; no balance saved yet
+        var balance = Ui<Text>("Balance");
+        balance.gameObject.AddComponent<Balance>();
+        Run(0.1f);
+        Assert.Equal("1000", balance.text);
+        Assert.Equal(1000, PlayerPrefs.GetInt("balance"));
     }
 
     [Fact]
