@@ -16,7 +16,7 @@ public class TriggerMoveRigidBody : MonoBehaviour
     {
         if (c.GetComponent<Rigidbody>())
         {
-            _bodys.Add(c.GetComponent<Rigidbody>(), c);
+            _bodys[c.GetComponent<Rigidbody>()] = c;
         }
     }
 
@@ -37,7 +37,7 @@ public class TriggerMoveRigidBody : MonoBehaviour
             Collider c;
             if(_bodys.TryGetValue(body, out c))
             {
-                if (!c.enabled)
+                if (!body || !c || !c.enabled)
                 {
                     removeList.Add(body);
                     continue;
