@@ -45,7 +45,7 @@ public class CarWayPoint : MonoBehaviour {
             for (int i = 0; i < list_otm.Count; i++)
             {
                 // отрисовка линии если клонируешь точку
-                if (list_otm[i] == null) return;
+                if (list_otm[i] == null) continue;
 
                 Gizmos.color = Color.green;
 

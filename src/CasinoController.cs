@@ -148,7 +148,7 @@ public class CasinoController : MonoBehaviour
                 num = rate * 20;
                 SoundPlayer.Instance.Play(wonSound);
             }
-            else
+            else if (groups.Count() == centerElementsNumbers.Length)
             {
                 SoundPlayer.Instance.Play(lostSound);
             }

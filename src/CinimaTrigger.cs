@@ -68,13 +68,13 @@ public class CinimaTrigger : MonoBehaviour
                     characterMovement.staminaParam = characterMovement.staminaMaxParam;
                 }
             }
-        });
 
-        if(GetComponent<BaseQuest>())
-            GetComponent<BaseQuest>().Completed(true);
-        else
-        if(FindObjectOfType<CinimaJob>() != null)
-        FindObjectOfType<CinimaJob>().GetComponent<BaseQuest>().Completed(true);
+            if(GetComponent<BaseQuest>())
+                GetComponent<BaseQuest>().Completed(true);
+            else
+            if(FindObjectOfType<CinimaJob>() != null)
+            FindObjectOfType<CinimaJob>().GetComponent<BaseQuest>().Completed(true);
+        });
     }
 
     void OnShowCinimaFromMessage()

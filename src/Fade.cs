@@ -26,7 +26,7 @@ public class Fade : MonoBehaviour {
         }
         if (defaultColor.a > 0.05f)
         {
-            defaultColor.a = Mathf.MoveTowards(defaultColor.a, 0, Time.deltaTime * fadeDuration);
+            defaultColor.a = Mathf.MoveTowards(defaultColor.a, 0, Time.deltaTime / fadeDuration);
             image.color = defaultColor;
         }
         else

@@ -10,7 +10,7 @@ public class ImageCurExp : MonoBehaviour {
 	
 	void OnEnable () {
 	    int nextExpirence = AchievementsManager.PlayerLevels[Mathf.Min(AchievementsManager.CurrentLvl+1 ,98)];
-	    int lastExpirence = AchievementsManager.PlayerLevels[Mathf.Min(AchievementsManager.CurrentLvl ,98)];
+	    int lastExpirence = AchievementsManager.PlayerLevels[Mathf.Min(AchievementsManager.CurrentLvl ,97)];
 		GetComponent<UnityEngine.UI.Image>().fillAmount = (float) (CharParameters_Kostil.inst.Expirence - lastExpirence) / (nextExpirence - lastExpirence);
     }
 }

@@ -113,16 +113,16 @@ public class TextRepainter : MonoBehaviour {
 							
 						}
 					}else{// спарйт не включен
-						ChangeColor(text, (RectTransform)parent.parent);
+						ChangeColor(text, parent.parent as RectTransform);
 					}
 					
 				}else{ // есть текст но нет спарйта
-					ChangeColor(text, (RectTransform)parent.parent);
+					ChangeColor(text, parent.parent as RectTransform);
 				}
 				
 				
 			}else// текст не внутри родителя
-				ChangeColor(text,(RectTransform) parent.parent);
+				ChangeColor(text,parent.parent as RectTransform);
 			
 		}
 		
