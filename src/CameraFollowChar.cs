@@ -125,7 +125,7 @@ public class CameraFollowChar : MonoBehaviour
                 float distance = objPickUpController.PickedObject.GetComponent<Rigidbody>().mass*2/1650 + 3 - 1;
                 _distance += (distance - _distance) * Time.fixedDeltaTime;
             }
-            else
+            else if (!Fight && !TargetImage.IsAimModeOn)
             {
                 _distance += (_maxDistance - _distance) * Time.fixedDeltaTime;
             }

@@ -185,7 +185,7 @@ public class PlayerTests : SceneTest, IDisposable
         player.SendMessage("MakeUdar");
         Run(3f);
         Assert.Single(FightningController.Instance.Enemies);
-        Assert.True(Distance(Camera.main, player) > 4.2f);
+        Assert.True(Distance(Camera.main, player) > 6.5f);
 
         enemy.TakeDamage(100f);
         Run(3f);
@@ -196,7 +196,7 @@ public class PlayerTests : SceneTest, IDisposable
     // Mouse Y up pitches the camera to its lower limit: 0 normally, -45 in aim mode, where it also comes closer.
     [Theory]
     [InlineData(false, 0f, 2.5f)]
-    [InlineData(true, -45f, 2f)]
+    [InlineData(true, -45f, 1.5f)]
     public void CameraPitchLimitAndDistanceFollowAimMode(bool aim, float pitch, float distance)
     {
         var player = Player(CityScene.WeaponPrefab(Weapon.WeaponID.pistol));
