@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class ExplosionDamage : MonoBehaviour
@@ -8,9 +9,14 @@ public class ExplosionDamage : MonoBehaviour
     void Awake()
     {
         Collider[] surroundingObjects = Physics.OverlapSphere(transform.position, explosionRange);
+        HashSet<Transform> damagedRoots = new HashSet<Transform>();
 
         foreach (var collider in surroundingObjects)
         {
+            if (!damagedRoots.Add(collider.transform.root))
+            {
+                continue;
+            }
             if (collider.transform.root.GetComponent<CarLife>())
             {
                 collider.transform.root.GetComponent<CarLife>().TakeDamage(

@@ -66,7 +66,7 @@ public class CombatTests : SceneTest
         Assert.Equal(100f, outside.CurrentHealth);
     }
 
-    // Characters lose damage / distance, cars 4 * damage / distance, within the range.
+    // Characters lose damage / distance, cars 4 * damage / distance, within the range, once however many colliders they have.
     [Fact]
     public void ExplosionHurtsByDistance()
     {
@@ -74,6 +74,7 @@ public class CombatTests : SceneTest
         var npc = Still(new Vector3(2f, 0f, 3f), StandartNPC).GetComponent<CharLife>();
         var away = Still(new Vector3(-7f, 0f, 3f), StandartNPC).GetComponent<CharLife>();
         var car = CityScene.Car(new Vector3(0f, 0f, 7f)).GetComponent<CarLife>();
+        new GameObject("Bumper", typeof(BoxCollider)).transform.SetParent(car.transform, false);
         var prefab = EngineHost.Prefab(new GameObject("Explosion")).AddComponent<ExplosionDamage>();
         prefab.explosionRange = 6f;
         prefab.explosionDamage = 40f;
