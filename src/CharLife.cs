@@ -101,7 +101,7 @@ public class CharLife : MonoBehaviour
     private void OnCollisionEnter(Collision collision)
     {
         CarLife car = collision.transform.root.GetComponent<CarLife>();
-        float speed = collision.relativeVelocity.magnitude;
+        float speed = collision.rigidbody ? collision.rigidbody.velocity.magnitude : 0f;
         if (car && speed > carHitSpeed)
         {
             TakeDamage(speed * carHitDamage, car.gameObject, 1f);

@@ -84,6 +84,17 @@ public class CombatTests : SceneTest
         Assert.Equal(100f, away.CurrentHealth);
     }
 
+    // A character running into a parked car is not hurt: only a moving car hits.
+    [Fact]
+    public void RunningIntoAParkedCarDoesNotHurt()
+    {
+        var player = Hero(new Vector3(7f, 0f, 0f));
+        CityScene.Car(new Vector3(7f, 0f, 4f));
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", 1f);
+        Run(1.5f);
+        Assert.Equal(100f, player.GetComponent<CharLife>().CurrentHealth);
+    }
+
     // A fireball is made at the casting hand, thrown at the target and hurts it (a shield in the arm lets 0.3 pass);
     // thrown at a target without CharLife (a car) it flies straight ahead, free of the hand, and hurts whoever stands there.
     [Theory]
