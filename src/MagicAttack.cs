@@ -115,7 +115,7 @@ public class MagicAttack : RangedWeapon
         {
             var positionRHand = _animator.GetBoneTransform(rightHand).position;
             var positionLHand = _animator.GetBoneTransform(leftHand).position;
-            var ray = new Ray(positionRHand, positionRHand - positionLHand);
+            var ray = new Ray(positionRHand, positionLHand - positionRHand);
             var pointCreate = ray.GetPoint(Vector3.Distance(positionRHand, positionLHand) / 2);
             magicBall = CreateMagicBall(pointCreate);
         }
@@ -149,8 +149,8 @@ public class MagicAttack : RangedWeapon
         {
             var positionRHand = _animator.GetBoneTransform(rightHand).position;
             var positionLHand = _animator.GetBoneTransform(leftHand).position;
-            var ray = new Ray(positionRHand, positionRHand - positionLHand);
-            var start = ray.GetPoint(Vector3.Distance(positionRHand, positionLHand));
+            var ray = new Ray(positionRHand, positionLHand - positionRHand);
+            var start = ray.GetPoint(Vector3.Distance(positionRHand, positionLHand) / 2);
             var end = GetTargetPosition(targetCharacterCharLife.transform);
             var directionToTarget = (end - start).normalized;
 
