@@ -28,6 +28,14 @@ public class TargetImage : MonoBehaviour
         InvokeRepeating("Work", 0, 0.3f);
     }
 
+    private void OnDestroy()
+    {
+        if (_playerPersonal != null)
+        {
+            _playerPersonal.charManualLateUpdateEvent -= ManualLateUpdate;
+        }
+    }
+
     void ManualLateUpdate()
     {
         if (_fireSpot != null)
