@@ -181,7 +181,7 @@ public class FightningController : MonoBehaviour
 
     private void CheckEnemiesList()
     {
-        for (int i = 0; i < _enemies.Count; i++)
+        for (int i = _enemies.Count - 1; i >= 0; i--)
         {
             if (_enemies[i] == null)
             {
