@@ -189,6 +189,10 @@ public class FightningController : MonoBehaviour
             }
             else if (Vector3.Distance(transform.position, _enemies[i].transform.position) > _farDistance)
             {
+                if (_enemies[i] == _currentEnemy)
+                {
+                    _currentEnemy = null;
+                }
                 _enemies.RemoveAt(i);
             }
         }

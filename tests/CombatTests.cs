@@ -28,6 +28,9 @@ public class CombatTests : SceneTest
         far.transform.position = new Vector3(7f, 0f, -40f);
         Run(0.1f);
         Assert.Equal(new[] { near.TPC }, fc.Enemies);
+        near.transform.position = new Vector3(7f, 0f, 40f);
+        Run(0.1f);
+        Assert.Null(fc.CurrentEnemy);
     }
 
     // Only the MaxActiveEnemies nearest enemies are active; a character not in the list is never held back.
