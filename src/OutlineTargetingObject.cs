@@ -90,6 +90,7 @@ public class OutlineTargetingObject : MonoBehaviour
         _outlinedObj = null;
         foreach (OutlinedMeshes mesh in _outlinedMeshesList)
         {
+            Destroy(mesh.RendMesh.sharedMaterial);
             mesh.RendMesh.sharedMaterial = mesh.BaseMaterial;
         }
         _outlinedMeshesList.Clear();
@@ -104,8 +105,9 @@ public class OutlineTargetingObject : MonoBehaviour
         foreach (Renderer r in rendMeshes)
         {
             _outlinedMeshesList.Add(new OutlinedMeshes(r, r.sharedMaterial));
-            baseOutlineMaterial.mainTexture = r.sharedMaterial.mainTexture;
-            r.material = new Material(baseOutlineMaterial);
+            Material outlineMaterial = new Material(baseOutlineMaterial);
+            outlineMaterial.mainTexture = r.sharedMaterial.mainTexture;
+            r.material = outlineMaterial;
         }
     }
 }
