@@ -50,12 +50,12 @@ public class RestoreParametersTrigger : MonoBehaviour {
                     characterMovement.staminaParam = characterMovement.staminaMaxParam;
                 }
             }
-        });
 
-        if (GetComponent<BaseQuest>())
-            GetComponent<BaseQuest>().Completed(true);
-        else
-		if(FindObjectOfType<EateryJob>() != null)
-		FindObjectOfType<EateryJob>().GetComponent<BaseQuest>().Completed(true);
+            if (GetComponent<BaseQuest>())
+                GetComponent<BaseQuest>().Completed(true);
+            else
+            if(FindObjectOfType<EateryJob>() != null)
+            FindObjectOfType<EateryJob>().GetComponent<BaseQuest>().Completed(true);
+        });
     }
 }
