@@ -264,4 +264,13 @@ public class PlayerTests : SceneTest, IDisposable
         Assert.Same(defIcon, gunButton.GetComponent<Image>().sprite);
         Assert.Equal(Vector3.zero, line.GetPosition(1));
     }
+
+    [Fact]
+    public void PlayerInTheAirFallsToTheGround()
+    {
+        var player = Player();
+        player.transform.position += Vector3.up * 3f;
+        Run(2f);
+        Assert.Equal(0f, player.transform.position.y, 1);
+    }
 }

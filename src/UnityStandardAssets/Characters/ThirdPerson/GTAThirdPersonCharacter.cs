@@ -976,6 +976,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 		{
 			if(m_IsGrounded)
 				return;
+			m_Rigidbody.useGravity = !mClimbing;
 
 			if(canFly && isJumpPressed && staminaParam > 0)
 				return;
