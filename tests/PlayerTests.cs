@@ -273,4 +273,24 @@ public class PlayerTests : SceneTest, IDisposable
         Run(2f);
         Assert.Equal(0f, player.transform.position.y, 1);
     }
+    // Jump while climbing down a wall: the climber turns away from it, leaves it and lands.
+    [Fact]
+    public void JumpOffAWallWhileClimbingDownTurnsAwayFromIt()
+    {
+        var player = Player();
+        player.canClimbing = true;
+        var wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(7f, 5f, 2f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 10f, 1f);
+        player.transform.position += new Vector3(0f, 3f, 0.8f);
+        Run(0.5f);
+        Assert.True(player.IsClimbing);
+        CrossPlatformInputManager.SetAxis("Vertical", -1f);
+        Press("Jump");
+        CrossPlatformInputManager.SetAxis("Vertical", 0f);
+        Run(1f);
+        Assert.Equal(-1f, player.transform.forward.z, 1);
+        Assert.Equal(0f, player.transform.position.y, 1);
+    }
+
 }

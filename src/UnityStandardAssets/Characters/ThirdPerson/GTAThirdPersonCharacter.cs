@@ -1025,7 +1025,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
 			if(jump && vell.y < 0.0f)
             {
-				_myTransform.LookAt(Vector3.Reflect(_myTransform.forward, _myTransform.position));
+				_myTransform.LookAt(_myTransform.position + Vector3.Reflect(_myTransform.forward, climbingHit.normal));
 				m_Rigidbody.AddForce((transform.up + transform.forward) * 200f, ForceMode.Impulse);
 				mClimbing = false;
 			}
