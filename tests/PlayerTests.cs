@@ -273,6 +273,7 @@ public class PlayerTests : SceneTest, IDisposable
         Run(2f);
         Assert.Equal(0f, player.transform.position.y, 1);
     }
+
     // Jump while climbing down a wall: the climber turns away from it, leaves it and lands.
     [Fact]
     public void JumpOffAWallWhileClimbingDownTurnsAwayFromIt()
@@ -293,4 +294,21 @@ public class PlayerTests : SceneTest, IDisposable
         Assert.Equal(0f, player.transform.position.y, 1);
     }
 
+    // Turned to face +x, the player auto-aims at a target there, past a wall on his left.
+    [Fact]
+    public void AutoAimOfATurnedPlayerTestsWallsOnTheLineToTheTarget()
+    {
+        var player = Player(CityScene.WeaponPrefab(Weapon.WeaponID.pistol));
+        Run(0.1f);
+        player.Rotate(90f / (480f * Time.fixedDeltaTime));
+        var target = Npc(0f);
+        target.transform.position = new Vector3(17f, 0f, 0f);
+        target.gameObject.AddComponent<TargetableObject>();
+        var wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(7f, 1f, 5f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
+        Press("NextWeapon");
+        Run(1f);
+        Assert.Equal(target.transform, player.GetComponent<GTAThirdPersonUserControl>().BattleTarget);
+    }
 }

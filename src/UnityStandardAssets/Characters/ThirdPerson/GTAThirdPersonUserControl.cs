@@ -396,7 +396,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             {
                 if (relativeTarget.normalized.z > _aimAutoNormalZLimit)
                 {
-                    if (Physics.Raycast(transform.position + Vector3.up + relativeTarget.normalized * 2f, relativeTarget.normalized, relativeTarget.magnitude - 3f))
+                    if (Physics.Raycast(transform.position + Vector3.up + transform.TransformDirection(relativeTarget.normalized) * 2f, transform.TransformDirection(relativeTarget.normalized), relativeTarget.magnitude - 3f))
                     {
                         return true;
                     }
