@@ -117,6 +117,7 @@ public class VehicleTests : SceneTest
         var cam = CityScene.MainCamera(player.GetComponent<Rigidbody>()).transform;
         var box = Box(new Vector3(7f, 0.5f, 2.5f));
         Run(0.2f);
+        Assert.Null(player.PickUpObject(null));
         Assert.True(PlayerState.Instance.isPickUpObjectBtnActive);
 
         Press("PickUpObject");

@@ -371,7 +371,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
         {
 			if (obj == null)
 			{
-				if (_pickUpObjectController.PickingUpState == CharPickingUpObject.PickingState.holding)
+				if (_pickUpObjectController != null && _pickUpObjectController.PickingUpState == CharPickingUpObject.PickingState.holding)
 				{
 					_pickUpObjectController.ThrowObject();
 					m_Animator.SetTrigger(_throwObject);
