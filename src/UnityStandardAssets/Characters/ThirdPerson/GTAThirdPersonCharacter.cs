@@ -1170,9 +1170,12 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
 		public IEnumerator ReloadWeapon()
 		{
+			Weapon weapon = currentWeapon;
 			reloading = true;
 			currentWeapon.reloading = true;
 			yield return new WaitForSeconds(currentWeapon.reloadingTime);
+			if(weapon != currentWeapon)
+				yield break;
 			int bullets = m_Inventory.TakeBullets(currentWeapon.weaponID, currentWeapon.maxWeaponAmmo);
 			currentWeapon.WeaponAmmo = bullets;
 			reloading = false;
