@@ -354,6 +354,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             if (Time.time > _aimAutoNextSearchTime)
             {
                 TargetableObject[] aimTargets = FindObjectsOfType<TargetableObject>();
+                _aimAutoTarget = null;
 
                 foreach (TargetableObject t in aimTargets)
                 {
