@@ -326,9 +326,11 @@ public class QuestTests : SceneTest
         Assert.Equal(new Vector3(0f, 0f, 40f), quest.transform.position);
         Assert.Equal("Fire here!", text.text);
         quest.Completed(true);
+        Run(4.9f);
+        Assert.True(system.CurrentBaseEventQuest == null);
         var fire = points.GetComponentsInChildren<EventQuestPoint>()[1].transform;
         fire.position = new Vector3(0f, 0f, -40f);
-        Run(10.1f);
+        Run(5.2f);
         Assert.True(system.CurrentBaseEventQuest == null);
         fire.position = new Vector3(0f, 0f, 40f);
         Run(0.1f);
