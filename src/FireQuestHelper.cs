@@ -45,7 +45,7 @@ public class FireQuestHelper : MonoBehaviour
     {
         var prefabNpc = NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers);
 
-        var instNpc = Instantiate(prefabNpc, capsuleCollider.transform.position, capsuleCollider.transform.rotation) as Transform;
+        var instNpc = Instantiate(prefabNpc, capsuleCollider.transform.position, capsuleCollider.transform.rotation);
         var gameObjNpc = instNpc.gameObject;
         gameObjNpc.AddComponent<FollowToPlayerNPC>();
         gameObjNpc.AddComponent<IsDieThenQuestFail>();

@@ -115,7 +115,7 @@ public class FootPassangersGenerator : MonoBehaviour
     protected virtual Transform SpawnNewObject(Vector3 position, Quaternion rotation)
     {
         Transform prefab = NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers);
-        Transform newObject = (Transform)UnityEngine.Object.Instantiate(prefab, position, rotation);
+        Transform newObject = UnityEngine.Object.Instantiate(prefab, position, rotation);
         this.spawnedObjects.Add(newObject);
         return newObject;
     }
@@ -137,7 +137,7 @@ public class FootPassangersGenerator : MonoBehaviour
             prefab = NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers);
         }
 
-        Transform newObject = (Transform)UnityEngine.Object.Instantiate(prefab, point.position, point.rotation);
+        Transform newObject = UnityEngine.Object.Instantiate(prefab, point.position, point.rotation);
         this.spawnedObjects.Add(newObject);
         return newObject;
     }

@@ -156,7 +156,7 @@ public class Generator : MonoBehaviour
 
     private Transform FunctionInstanceGameObect(DataObject dataObject)
     {
-        return (Transform)UnityEngine.Object.Instantiate(dataObject.prefab, dataObject.position, dataObject.rotation);
+        return UnityEngine.Object.Instantiate(dataObject.prefab, dataObject.position, dataObject.rotation);
     }
 
     protected virtual void FunctionResetGameObect(DataObject dataObject, GameObject spawnedGameObject)

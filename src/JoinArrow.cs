@@ -19,13 +19,13 @@ public static class JoinArrow
 
         switch(colorArrow)
         {
-            case ColorArrow.GREEN: newArroyPrefabs = (GameObject)Resources.Load<GameObject>(greenArrow);
+            case ColorArrow.GREEN: newArroyPrefabs = Resources.Load<GameObject>(greenArrow);
                 break;
-            case ColorArrow.RED: newArroyPrefabs = (GameObject)Resources.Load<GameObject>(redArrow);
+            case ColorArrow.RED: newArroyPrefabs = Resources.Load<GameObject>(redArrow);
                 break;
         }
 
-        GameObject goNewArrow = (GameObject)GameObject.Instantiate(newArroyPrefabs, Vector3.zero, Quaternion.identity);
+        GameObject goNewArrow = GameObject.Instantiate(newArroyPrefabs, Vector3.zero, Quaternion.identity);
         
         Transform bone = goNPC.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Hips);  
        
@@ -41,13 +41,13 @@ public static class JoinArrow
 
         switch(colorArrow)
         {
-            case ColorArrow.GREEN: newArroyPrefabs = (GameObject)Resources.Load<GameObject>(greenArrow);
+            case ColorArrow.GREEN: newArroyPrefabs = Resources.Load<GameObject>(greenArrow);
                 break;
-            case ColorArrow.RED: newArroyPrefabs = (GameObject)Resources.Load<GameObject>(redArrow);
+            case ColorArrow.RED: newArroyPrefabs = Resources.Load<GameObject>(redArrow);
                 break;
         }
 
-        GameObject goNewArrow = (GameObject)GameObject.Instantiate(newArroyPrefabs, Vector3.zero, Quaternion.identity);
+        GameObject goNewArrow = GameObject.Instantiate(newArroyPrefabs, Vector3.zero, Quaternion.identity);
 
         goNewArrow.GetComponent<ArrowAnimation>().UpdateNewArrowPosition(goCAR.transform, bigCar ? 3.0f : 2f);
 

@@ -286,7 +286,7 @@ public class TaxiJob : MonoBehaviour{
 		
 		GameObject instantiate_human_prefab = NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers).gameObject;
 
-		GameObject human = GameObject.Instantiate(instantiate_human_prefab) as GameObject;
+		GameObject human = GameObject.Instantiate(instantiate_human_prefab);
 		human.transform.position = position;
 		
 		return human;

@@ -413,7 +413,7 @@ public class TaxiPermanently : MonoBehaviour{
 		
 		GameObject instantiate_human_prefab = NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers).gameObject;
 
-		GameObject human = GameObject.Instantiate(instantiate_human_prefab) as GameObject;
+		GameObject human = GameObject.Instantiate(instantiate_human_prefab);
 		human.transform.position = position;
 		
 		return human;
