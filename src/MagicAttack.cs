@@ -168,9 +168,7 @@ public class MagicAttack : RangedWeapon
 
     private Vector3 GetTargetPosition(Transform target)
     {
-        var point = target.root.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Spine).position;
-        var targetPosition = new Vector3(point.x, point.y, point.z);
-        return targetPosition;
+        return target.root.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Spine).position;
     }
 
     private MagicBall CreateMagicBall(Vector3 pointCreate)

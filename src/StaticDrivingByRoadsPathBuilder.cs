@@ -10,14 +10,13 @@ public class StaticDrivingByRoadsPathBuilder
 
     public static bool GetPointForSpawn(out Vector3 position, out Vector3 normal, float distFromEdge = 3, float distFromCamera = 80, int areaMask = 1 << 3)
     {
-        int mask = areaMask;
         float maxDist = distFromCamera;
         position = Vector3.zero;
         normal = Vector3.zero;
         NavMeshHit hit = new NavMeshHit();
         if (Camera.main &&
             NavMesh.SamplePosition(Camera.main.transform.position + Camera.main.transform.forward * maxDist * Random.Range(0.5f, 1.5f)
-             + Camera.main.transform.right * Random.Range(-maxDist / 2, maxDist / 2), out hit, maxDist / 2, mask) &&
+             + Camera.main.transform.right * Random.Range(-maxDist / 2, maxDist / 2), out hit, maxDist / 2, areaMask) &&
             NavMesh.FindClosestEdge(hit.position, out hit, areaMask))
         {
 
@@ -47,15 +46,14 @@ public class StaticDrivingByRoadsPathBuilder
 
     public static Vector3 GetRandomTargetPosition(Vector3 center, Vector3 dirrection)
     {
-        Vector3 centerRanded = center;
         Vector3 randomPointOnLine;
         if (dirrection == Vector3.zero)
         {
-            randomPointOnLine = centerRanded + new Vector3(UnityEngine.Random.value - .5f, 0, UnityEngine.Random.value - .5f).normalized * 1000;
+            randomPointOnLine = center + new Vector3(UnityEngine.Random.value - .5f, 0, UnityEngine.Random.value - .5f).normalized * 1000;
         }
         else
         {
-            randomPointOnLine = centerRanded + dirrection.normalized * 1000;
+            randomPointOnLine = center + dirrection.normalized * 1000;
         }
         NavMeshHit mesh;
         if (NavMesh.SamplePosition(randomPointOnLine, out mesh, 1000, 1 << 3))
