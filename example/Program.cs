@@ -48,10 +48,10 @@ for (int second = 1; second <= 10; second++)
         }
         casino.casinoPanel.GetComponent<CasinoUI>().CloseButton_OnClick();
     }
-    var path = car.GetComponent<GTAVehicleAdapter>();
+    var adapter = car.GetComponent<GTAVehicleAdapter>();
     Console.WriteLine($"t={second,2}s player {Fmt(player.transform.position)} stamina {player.staminaParam:0.00} | " +
         $"NPCs alive {CharLife.charlifes.Count(c => c.CurrentHealth > 0 && c.gameObject != player.gameObject)} | " +
-        $"car {Fmt(car.transform.position)} speed {car.GetComponent<Rigidbody>().velocity.magnitude:0.0} m/s, driver {driver.CurrentState} gas {path.VerticalAxis:0.00} steer {path.HorizontalAxis:0.00}");
+        $"car {Fmt(car.transform.position)} speed {car.GetComponent<Rigidbody>().velocity.magnitude:0.0} m/s, driver {driver.CurrentState} gas {adapter.VerticalAxis:0.00} steer {adapter.HorizontalAxis:0.00}");
 }
 foreach (var e in Debug.exceptions.Take(3))
 {

@@ -609,7 +609,7 @@ public class AICharacter : MonoBehaviour
 
     public bool SpeedUpdate()
     {
-        bool temp = false;
+        bool speedSet = false;
         switch (currentState)
         {
             case (AICharacterState.Attack):
@@ -627,24 +627,24 @@ public class AICharacter : MonoBehaviour
                             Vector3 lookDirection = (attackTarget.position - transform.position).normalized;
                             float delt = Vector3.Dot(lookDirection, transform.forward);
                             CurrentSpeed = delt < 0.3f ? 1f : 0.3f;
-                            temp = true;
+                            speedSet = true;
                         }
                         else if (distance > 1f && distance <= 10f)
                         {
                             Vector3 lookDirection = (attackTarget.position - transform.position).normalized;
                             float delt = Vector3.Dot(lookDirection, transform.forward);
                             CurrentSpeed = delt < 0.5f ? 1f : 0.3f;
-                            temp = true;
+                            speedSet = true;
                         }
                         else
                         {
                             CurrentSpeed = 1f;
-                            temp = true;
+                            speedSet = true;
                         }
                     }
                     break;
                 }
         }
-        return temp;
+        return speedSet;
     }
 }

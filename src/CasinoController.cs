@@ -127,25 +127,25 @@ public class CasinoController : MonoBehaviour
         var groups = centerElementsNumbers.GroupBy(v => v);
         foreach(var v in groups)
         {
-            int num = 0;
+            int prize = 0;
             if (v.Count() == 2)
             {
-                num = rate + rate/2;
+                prize = rate + rate/2;
                 SoundPlayer.Instance.Play(wonSound);
             }
             else if (v.Count() == 3)
             {
-                num = rate * 2;
+                prize = rate * 2;
                 SoundPlayer.Instance.Play(wonSound);
             }
             else if (v.Count() == 4)
             {
-                num = rate * 5;
+                prize = rate * 5;
                 SoundPlayer.Instance.Play(wonSound);
             }
             else if (v.Count() == 5)
             {
-                num = rate * 20;
+                prize = rate * 20;
                 SoundPlayer.Instance.Play(wonSound);
             }
             else if (groups.Count() == centerElementsNumbers.Length)
@@ -153,9 +153,9 @@ public class CasinoController : MonoBehaviour
                 SoundPlayer.Instance.Play(lostSound);
             }
 
-            if(num > 0)
+            if(prize > 0)
             {
-                Win(num);
+                Win(prize);
             }
         }
 

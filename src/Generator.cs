@@ -145,10 +145,10 @@ public class Generator : MonoBehaviour
 
     private Transform GetNoFirstActiveObject(List<Transform> listTransform)
     {
-        foreach (var transform1 in listTransform)
+        foreach (var pooledObject in listTransform)
         {
-            if (transform1 && transform1.gameObject && !transform1.gameObject.activeSelf)
-                return transform1;
+            if (pooledObject && pooledObject.gameObject && !pooledObject.gameObject.activeSelf)
+                return pooledObject;
         }
 
         return null;

@@ -68,16 +68,16 @@ public class StaticDrivingByRoadsPathBuilder
         // ------------------------------------------------
         // Get start and end path points
         // ------------------------------------------------
-        NavMeshHit hit1;
-        NavMeshHit hit2;
+        NavMeshHit targetHit;
+        NavMeshHit startHit;
         NavMeshPath tempPath = new NavMeshPath();
 
-        NavMesh.SamplePosition(target, out hit1, 100, 1 << 3);
-        NavMesh.SamplePosition(carTransform.position, out hit2, 100, 1 << 3);
-        NavMesh.CalculatePath(hit2.position, hit1.position, 1 << 3, tempPath);
+        NavMesh.SamplePosition(target, out targetHit, 100, 1 << 3);
+        NavMesh.SamplePosition(carTransform.position, out startHit, 100, 1 << 3);
+        NavMesh.CalculatePath(startHit.position, targetHit.position, 1 << 3, tempPath);
 
         Transform tempTransform = new GameObject().transform;
-        tempTransform.position = hit2.position;
+        tempTransform.position = startHit.position;
         tempTransform.forward = carTransform.forward;
 
         Vector3[] path = tempPath.corners;
@@ -134,7 +134,7 @@ public class StaticDrivingByRoadsPathBuilder
         }
 
         int newPathSize = pathForDriving.Length + pathForDriving.Length - 1;
-        if (Vector3.Distance(target, hit1.position) > 1)
+        if (Vector3.Distance(target, targetHit.position) > 1)
         {
             newPathSize++;
         }
@@ -152,7 +152,7 @@ public class StaticDrivingByRoadsPathBuilder
             {
                 if (i == path.Length - 1)
                 {
-                    if (Vector3.Distance(target, hit1.position) > 1)
+                    if (Vector3.Distance(target, targetHit.position) > 1)
                     {
                         path[i] = target;
                     }

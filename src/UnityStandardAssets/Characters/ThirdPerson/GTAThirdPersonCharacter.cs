@@ -585,7 +585,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
 				if(_rh.transform.root.GetComponent<Rigidbody>() != null && _rh.transform.root.GetInstanceID() != _myTransform.GetInstanceID())
 				{
-					Transform timp = null;
+					Transform damagedRoot = null;
 					if(_rh.transform.root.GetComponent<CharLife>())
 					{
 						float addStrange = 1f;
@@ -598,15 +598,15 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                         }
 
                         _rh.transform.root.GetComponent<CharLife>().TakeDamage(20f * strangthParam * addStrange * force, gameObject, damageToShield);
-						timp = _rh.transform.root;
+						damagedRoot = _rh.transform.root;
 					}
 
-					if(timp != null)
+					if(damagedRoot != null)
 					{
 						RaycastHit[] rh1 = Physics.RaycastAll(transform.position + Vector3.up, transform.forward, 1.0f);
 						foreach(RaycastHit _rh1 in rh1)
 						{
-							if(_rh1.transform.root.GetInstanceID() == timp.GetInstanceID() && _rh1.rigidbody)
+							if(_rh1.transform.root.GetInstanceID() == damagedRoot.GetInstanceID() && _rh1.rigidbody)
 							{
 								_rh1.rigidbody.AddForce(((_myTransform.forward + Vector3.up * 1.0f).normalized) * (15000.0f) * (strangthParam / 2.0f) * force);
 								break;
@@ -761,8 +761,8 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 					centerRay = new Ray(_myTransform.position + Vector3.up * centerRaycastHeight, _myTransform.forward);
 					if(Physics.Raycast(centerRay, out climbingHit, climbRadius))
 					{
-						var sss = climbingHit.collider.GetComponent<Rigidbody>() ?? climbingHit.collider.GetComponentInParent<Rigidbody>();
-						if(sss == null)
+						var hitRigidbody = climbingHit.collider.GetComponent<Rigidbody>() ?? climbingHit.collider.GetComponentInParent<Rigidbody>();
+						if(hitRigidbody == null)
 						{
 							mClimbing = true;
 							m_Rigidbody.useGravity = false;
@@ -1326,8 +1326,8 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 			{
 				return;
 			}
-			GTAThirdPersonCharacter thirdVerse = anotherCollisionRoot.GetComponent<GTAThirdPersonCharacter>();
-			if(thirdVerse && thirdVerse.GetComponent<RagdollHelper>() && thirdVerse.GetComponent<RagdollHelper>().ragdolled && thirdVerse.GetComponent<RagdollHelper>().AccessPushNPC())
+			GTAThirdPersonCharacter otherCharacter = anotherCollisionRoot.GetComponent<GTAThirdPersonCharacter>();
+			if(otherCharacter && otherCharacter.GetComponent<RagdollHelper>() && otherCharacter.GetComponent<RagdollHelper>().ragdolled && otherCharacter.GetComponent<RagdollHelper>().AccessPushNPC())
 			{
 				Vector3 summVelocity = GetSummVeolocity();
 				testRagdole = summVelocity;
