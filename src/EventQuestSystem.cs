@@ -84,21 +84,21 @@ public class EventQuestSystem : MonoBehaviour
         CurrentBaseEventQuest = Instantiate(eventQuestPrefab, eventQuestPoint.transform.position,
             eventQuestPoint.transform.rotation);
 
-        CurrentBaseEventQuest.OnEndQuest += CureBaseEventEnd;
+        CurrentBaseEventQuest.OnEndQuest += CurrentBaseEventEnd;
     }
 
-    void CureBaseEventEnd()
+    void CurrentBaseEventEnd()
     {
         _eventQuestActivated = false;
         _coolDownCurrent = Random.Range(_coolDownToEventMinimum, _coolDownToEventMaximum);
-        CurrentBaseEventQuest.OnEndQuest -= CureBaseEventEnd;
+        CurrentBaseEventQuest.OnEndQuest -= CurrentBaseEventEnd;
     }
     
     private void OnDestroy()
     {
         if (CurrentBaseEventQuest != null)
         {
-            CurrentBaseEventQuest.OnEndQuest -= CureBaseEventEnd;
+            CurrentBaseEventQuest.OnEndQuest -= CurrentBaseEventEnd;
         }
     }
 }

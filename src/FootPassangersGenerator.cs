@@ -185,14 +185,14 @@ public class FootPassangersGenerator : MonoBehaviour
 
     protected bool CheckSpaceIsFree(Vector3 targetPoint)
     {
-        var isFree = GTAUtility.CheckSpaceIsFree(targetPoint, 5, RCC_CarControllerV3.listCarControllers);
-        if (isFree)
+        var isOccupiedByCar = GTAUtility.CheckSpaceIsOccupied(targetPoint, 5, RCC_CarControllerV3.listCarControllers);
+        if (isOccupiedByCar)
         {
             return false;
         }
 
-        var isFreeSpaceFromNpc = GTAUtility.CheckSpaceIsFree(targetPoint, 5, CharLife.charls);
-        if (isFreeSpaceFromNpc)
+        var isOccupiedByNpc = GTAUtility.CheckSpaceIsOccupied(targetPoint, 5, CharLife.charls);
+        if (isOccupiedByNpc)
         {
             return false;
         }

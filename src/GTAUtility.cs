@@ -15,7 +15,7 @@ public class GTAUtility : MonoBehaviour
         return false;
     }
 
-    public static bool CheckSpaceIsFree(Vector3 targetPoint, float radiuse, List<Transform> listTransform)
+    public static bool CheckSpaceIsOccupied(Vector3 targetPoint, float radiuse, List<Transform> listTransform)
     {
         float sqrRadiuse = radiuse*radiuse;
         for (int i = 0, iLen = listTransform.Count; i < iLen; i++)
