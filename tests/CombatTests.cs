@@ -3,7 +3,7 @@ using Xunit;
 using static CharacterFraction;
 using static NpcTests;
 
-// Job 15 (the player's FightningController) and job 16 (the damage sources).
+// The player's FightningController and the damage sources.
 public class CombatTests : SceneTest
 {
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 19 (jobs and rating), 23 (casino), 24 (restore by ad), 26 (progress HUD), 29 (UI effects).
+// Jobs and rating, the casino, restore by ad, the progress HUD, UI effects.
 public class EconomyTests : SceneTest
 {
     class Quest : BaseQuest
@@ -77,7 +77,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void Job19_JobsAppearOnTheTimerAndCompleteRaisesRating()
+    public void JobsAppearOnTheTimerAndCompleteRaisesRating()
     {
         var jobs = Jobs();
         var msg = jobs.messageDestrEnems.GetComponent<Text>();
@@ -102,7 +102,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void Job19_TimedOutJobLowersRatingAndTheAdHalvesIt()
+    public void TimedOutJobLowersRatingAndTheAdHalvesIt()
     {
         PlayerPrefs.SetInt("SuperManRating", -4);
         var jobs = Jobs();
@@ -122,7 +122,7 @@ public class EconomyTests : SceneTest
     static CasinoController Casino(params string[] numbers) => CityScene.Casino(Vector3.zero, Array.ConvertAll(numbers, n => n + n + n));
 
     [Fact]
-    public void Job23_CasinoFromTheTriggerSpinsPaysDoublesByAdAndLeavingFailsTheQuest()
+    public void CasinoFromTheTriggerSpinsPaysDoublesByAdAndLeavingFailsTheQuest()
     {
         var player = Player();
         var casino = Casino("7", "7", "7", "3", "4");
@@ -222,7 +222,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void Job24_CinemaAdRestoresHealthAndStaminaAndCompletesTheJob()
+    public void CinemaAdRestoresHealthAndStaminaAndCompletesTheJob()
     {
         var player = Player();
         var quest = new GameObject("CinemaQuest").AddComponent<Quest>();
@@ -256,7 +256,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void Job24_WithoutConnectionAnAlertShowsAndNothingIsRestored()
+    public void WithoutConnectionAnAlertShowsAndNothingIsRestored()
     {
         var player = Player();
         var trigger = Box("Eatery", Vector3.zero).AddComponent<RestoreParametersTrigger>();
@@ -274,7 +274,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void Job26_XpLevelsUpAndFlashesThePanelBarFillsBalanceBuysPatrons()
+    public void XpLevelsUpAndFlashesThePanelBarFillsBalanceBuysPatrons()
     {
         PlayerPrefs.SetInt("balance", 250);
         new GameObject("Player").AddComponent<CharParameters_Kostil>();
@@ -331,7 +331,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void Job29_FlashingRestoresColoursFadeDestroysRepaintRecolours()
+    public void FlashingRestoresColoursFadeDestroysRepaintRecolours()
     {
         var flash = Ui<Image>("Flash");
         var label = Ui<Text>("Label", flash.transform);

@@ -4,7 +4,7 @@ using Xunit;
 using static CharacterFraction;
 using W = Weapon.WeaponID;
 
-// Jobs 7-12: the NPC AI states driven by AICharacter and its behaviours.
+// The NPC AI states driven by AICharacter and its behaviours.
 public class NpcTests : SceneTest
 {
     internal static GTAThirdPersonCharacter Hero(Vector3 at)

@@ -6,7 +6,7 @@ using UnityStandardAssets.CrossPlatformInput;
 using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 
-// Jobs 1, 4, 5, 6: the player on foot, the shield, the camera and the aiming HUD, driven by the virtual controls.
+// The player on foot, the shield, the camera and the aiming HUD, driven by the virtual controls.
 public class PlayerTests : SceneTest, IDisposable
 {
     // TargetImage keeps aim mode in a static (it outlives scenes, as in Unity): every test starts and ends with it off.

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
-// Jobs 17, 18, 20, 21, 22, 25, 27: spawners, quests, quest arrows and map marks.
+// Spawners, quests, quest arrows and map marks.
 public class QuestTests : SceneTest
 {
     // The city with the player at (7,0,0) on the right sidewalk, his camera, the NPC kinds and the arrow prefabs.
@@ -46,7 +46,7 @@ public class QuestTests : SceneTest
         return Object.FindObjectsOfType<MiniMapMark>().FirstOrDefault(m => m.Target == target);
     }
 
-    // Job 17: the three kinds spawn 2 m off the road's edge on the sidewalks, in front of the camera; far ones go.
+    // The three kinds spawn 2 m off the road's edge on the sidewalks, in front of the camera; far ones go.
     [Fact]
     public void FootPassengersSpawnNearTheCameraOnSidewalksAndFarOnesGo()
     {
@@ -98,7 +98,7 @@ public class QuestTests : SceneTest
         Assert.All(at, p => Assert.True(p.x > 0f && p.z > 21f && p.z < 29f, p.ToString()));
     }
 
-    // Job 18: the pool filled and hidden up front serves the spawns at road points (upright, 10 m apart); a hidden one comes back.
+    // The pool filled and hidden up front serves the spawns at road points (upright, 10 m apart); a hidden one comes back.
     [Fact]
     public void PooledSpawnerReusesHiddenObjects()
     {
@@ -158,7 +158,7 @@ public class QuestTests : SceneTest
         return quest;
     }
 
-    // Job 20: passenger with arrow and map mark boards, is dropped at the end, next route; the last one completes the quest.
+    // A passenger with arrow and map mark boards, is dropped at the end, next route; the last one completes the quest.
     // The second waits 10 m from where the first was dropped, and it is he who walks to the car.
     [Fact]
     public void TaxiQuestCarriesPassengersOverAllRoutes()
@@ -203,7 +203,7 @@ public class QuestTests : SceneTest
         return new TaxiPermanently.DataPositions { startPosition = Obj("Start", new Vector3(7f, 0f, from)), endPosition = Obj("End", new Vector3(3f, 0f, to)) };
     }
 
-    // Job 21: endless rides, gold and a notification for each, a minimap mark on the waiting passenger, shown while he
+    // Endless rides, gold and a notification for each, a minimap mark on the waiting passenger, shown while he
     // is hidden 80 m from the camera. The next waits 10 m from where the first was dropped, and it is he who walks to the car.
     // A passenger killed is followed by the next.
     [Fact]
@@ -245,7 +245,7 @@ public class QuestTests : SceneTest
         return go.AddComponent<T>();
     }
 
-    // Job 22: the quest root holds the start point, the fire, the NPC capsules and the end point (FireQuestHelper);
+    // The quest root holds the start point, the fire, the NPC capsules and the end point (FireQuestHelper);
     // the start point finds the player once he is there; the NPCs wait at their capsules until the player comes near.
     [Fact]
     public void FireQuestSavesTheNpcsBroughtToTheEndPoint()
@@ -299,7 +299,7 @@ public class QuestTests : SceneTest
         return quest;
     }
 
-    // Job 25: the point behind the camera and the quests of types no visible point offers are passed over.
+    // The point behind the camera and the quests of types no visible point offers are passed over.
     [Fact]
     public void EventQuestOfThePointsTypeSpawnsAtAVisiblePointAfterTheCooldown()
     {
@@ -337,7 +337,7 @@ public class QuestTests : SceneTest
         Assert.NotNull(system.CurrentBaseEventQuest);
     }
 
-    // Job 27: a TargetArrowCar marked destroyIsQuestComplete stays to take its car away when a quest completes.
+    // A TargetArrowCar marked destroyIsQuestComplete stays to take its car away when a quest completes.
     [Fact]
     public void ArrowsBobOverTheirTargetsAndGoWithThemMarksFollow()
     {

@@ -3,7 +3,7 @@ using UnityStandardAssets.Characters.ThirdPerson;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
-// Jobs 2, 3, 13, 14: cars (get in, drive, get out), pick up and throw, an NPC pulls a driver out, an NPC drives by roads.
+// Cars (get in, drive, get out), pick up and throw, an NPC pulls a driver out, an NPC drives by roads.
 public class VehicleTests : SceneTest
 {
     static void Press(string button)
@@ -51,7 +51,7 @@ public class VehicleTests : SceneTest
     }
 
     [Fact]
-    public void Job2_PlayerGetsInDrivesAndGetsOut()
+    public void PlayerGetsInDrivesAndGetsOut()
     {
         var player = PlayerBesideCar(out var seats);
         var car = seats.GetComponent<Rigidbody>();
@@ -109,7 +109,7 @@ public class VehicleTests : SceneTest
     }
 
     [Fact]
-    public void Job3_PlayerPicksUpAndThrows()
+    public void PlayerPicksUpAndThrows()
     {
         CityScene.Ground();
         var player = CityScene.Player(new Vector3(7f, 0f, 0f));
@@ -162,7 +162,7 @@ public class VehicleTests : SceneTest
     }
 
     [Fact]
-    public void Job13_HitNpcPullsTheDriverOutAndAttacks()
+    public void HitNpcPullsTheDriverOutAndAttacks()
     {
         var player = PlayerBesideCar(out var seats);
         Run(0.2f);
@@ -185,7 +185,7 @@ public class VehicleTests : SceneTest
     }
 
     [Fact]
-    public void Job14_NpcDrivesOnTheRightSideOfTheRoad()
+    public void NpcDrivesOnTheRightSideOfTheRoad()
     {
         var driver = NpcDriver(out var car);
         Run(5f);

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 28 (world props) and 30 (editor tools).
+// World props and editor tools.
 public class WorldTests : SceneTest
 {
     static T Add<T>(string name, Vector3 position) where T : Component
