@@ -3,10 +3,6 @@ using UnityEngine;
 public class EateryJob : MonoBehaviour
 {
 
-    public EateryJob()
-    {
-    }
-
     // Use this for initialization
     void Start()
     {
