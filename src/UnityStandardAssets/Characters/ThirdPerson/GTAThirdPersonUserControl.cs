@@ -397,7 +397,8 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             {
                 if (relativeTarget.normalized.z > _aimAutoNormalZLimit)
                 {
-                    if (Physics.Raycast(transform.position + Vector3.up + transform.TransformDirection(relativeTarget.normalized) * 2f, transform.TransformDirection(relativeTarget.normalized), relativeTarget.magnitude - 3f))
+                    Vector3 directionToTarget = transform.TransformDirection(relativeTarget.normalized);
+                    if (Physics.Raycast(transform.position + Vector3.up + directionToTarget * 2f, directionToTarget, relativeTarget.magnitude - 3f))
                     {
                         return true;
                     }
